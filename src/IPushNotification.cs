@@ -1,0 +1,7 @@
+namespace LanbeVik
+{
+	public interface IPushNotification
+	{
+		bool Registrar();
+	}
+}

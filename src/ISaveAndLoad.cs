@@ -1,0 +1,11 @@
+using System;
+
+namespace LanbeVik
+{
+	public interface ISaveAndLoad
+	{
+		void SaveText(String filename, String text);
+		String LoadText(String filename);
+
+	}
+}

@@ -1,0 +1,5 @@
+using Xamarin.Forms;
+using LanbeVik.Control;
+using LanbeVik.View;
+
+public enum Paginas {AguardaPedidoPage, MasterPage}
