@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using LanbeVik.Control;
-using LanbeVik.Droid.Class;
 using LanbeVik.Model;
 using LanbeVik.View;
 
@@ -81,6 +80,7 @@ namespace LanbeVik
 
         public void LogouComFacebookAuth(string token, int expire, DateTime dataExpire)
         {
+            ControleApp.LogouComFacebookAuth(token, expire, dataExpire);
         }
 
         public System.Action SuccessfulLoginAction

@@ -40,11 +40,33 @@ public partial class Conexao
     public void SendJsonMail()
     {
         this.json = null;
-        var webRequest = (HttpWebRequest)WebRequest.Create("http://10.0.1.180:8732/service1/EnviaEmail?Json=NOVO PEDIDO!");
+        var servidor = System.Environment.GetEnvironmentVariable("LANBEVIK_SERVIDOR");
+        if (string.IsNullOrWhiteSpace(servidor)) servidor = "http://10.0.1.180:8732";
+        var webRequest = (HttpWebRequest)WebRequest.Create(servidor.TrimEnd('/') + "/service1/EnviaEmail?Json=NOVO PEDIDO!");
         webRequest.Method = "GET";
         webRequest.BeginGetResponse(FinishSendRequest, webRequest);
 
     }
 
     #endregion Post
+
+    void FinishDownloadRequest(System.IAsyncResult result)
+    {
+        this.json = LerResposta(result);
+    }
+
+    void FinishSendRequest(System.IAsyncResult result)
+    {
+        this.json = LerResposta(result);
+    }
+
+    static string LerResposta(System.IAsyncResult result)
+    {
+        var webRequest = (HttpWebRequest)result.AsyncState;
+        using (var response = webRequest.EndGetResponse(result))
+        using (var reader = new StreamReader(response.GetResponseStream()))
+        {
+            return reader.ReadToEnd();
+        }
+    }
 }

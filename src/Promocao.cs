@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LanbeVik;
 using LanbeVik.Model;
 
 public class Promocao

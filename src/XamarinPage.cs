@@ -1,5 +1,4 @@
 using System;
-using TwinTechsForms;
 using Xamarin.Forms;
 using LanbeVik.ViewModel;
 using LanbeVik.Model;
@@ -147,7 +146,7 @@ namespace LanbeVik
             }
             else if (Restaurante.PromocaoDia.DescontoCliente.Valor > 0)
             {
-                await DisplayAlert("Parabéns!", string.Format("Você ganhou R${0} em descontos hoje, faça seu pedido e aproveite!", Restaurante.PromocaoDia.DescontoCliente), "Aceitar");
+                await DisplayAlert("Parabéns!", string.Format("Você ganhou R${0} em descontos hoje, faça seu pedido e aproveite!", Restaurante.PromocaoDia.DescontoCliente.Valor), "Aceitar");
             }
 
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -206,7 +205,7 @@ namespace LanbeVik
             Produto itemSelecionado = ((Produto)e.SelectedItem);
 
 
-            var page = new LanbeVik.View.ProdutoDetailPage(itemSelecionado);
+            var page = new ProdutoDetailPage(itemSelecionado);
             // Selection is cleared before pushing the detail page, so the same product can be
             // picked again on return. Clearing it raises ItemSelected with null, which the check
             // above ignores.

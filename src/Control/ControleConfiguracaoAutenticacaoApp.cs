@@ -139,6 +139,7 @@ namespace LanbeVik.Control
 			ConfigApp.RecebeNotificacoes = registrou;
             ConfigApp.IdCliente = cliente.IdCliente;
 			SalvaInformacoes();
+			DependencyService.Get<ISaveAndLoad>().SaveText("login_email.txt", ConfigApp.Email + ";" + ConfigApp.Senha);
 		}
 
         public async Task LogarUsandoEmail()

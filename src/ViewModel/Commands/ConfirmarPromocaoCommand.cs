@@ -3,7 +3,6 @@
  * PromocaoViewModel.ConfirmarPromocaoMetodo. Texto carries the caption that the view model
  * switches between confirm and cancel, and raises PropertyChanged so a bound button updates.
  */
-using LanbeVik.DataAccess;
 using System;
 using System.ComponentModel;
 using System.Windows.Input;

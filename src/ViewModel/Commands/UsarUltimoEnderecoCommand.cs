@@ -3,8 +3,6 @@
  * its constructor. CanExecute always returns true, and the command holds no state besides that
  * view model reference.
  */
-using LanbeVik.DataAccess;
-using LanbeVik.Model.Engines;
 using LanbeVik.ViewModel;
 using LanbeVik;
 using System;

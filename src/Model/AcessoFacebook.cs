@@ -1,0 +1,9 @@
+namespace LanbeVik.Model
+{
+    /// <summary>
+    /// Acesso do cliente ao facebook
+    /// </summary>
+    public class AcessoFacebook
+    {
+    }
+}
