@@ -1,0 +1,99 @@
+using System.Reflection;
+using System.Text.Json.Nodes;
+using LanbeVik.Plataforma;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LanbeVik.Tests
+{
+    /// <summary>
+    /// Põe o app num estado conhecido: servidor novo com os dados escolhidos, pasta pessoal vazia,
+    /// estáticos do app zerados e o aparelho ligado como o Main do stubs/Plataforma o liga.
+    /// </summary>
+    public static class Cenario
+    {
+        static int porta = 5200;
+        public static Servidor.Servidor Servidor { get; private set; }
+
+        /// <summary>Dados do servidor com a promoção do tipo pedido valendo todos os dias</summary>
+        public static string Dados(string tipoPromocao = "COMBINADO", Action<JsonObject> mudar = null)
+        {
+            var dados = JsonNode.Parse(File.ReadAllText(LanbeVik.Servidor.Servidor.DadosPadrao)).AsObject();
+            foreach (var promocao in dados["Promocoes"].AsArray())
+                promocao["DiasSemana"] = (string)promocao["Tipo"] == tipoPromocao ? "0,1,2,3,4,5,6" : "";
+            mudar?.Invoke(dados);
+            var arquivo = Path.Combine(Directory.CreateTempSubdirectory("lanbevik-dados").FullName, "dados.json");
+            File.WriteAllText(arquivo, dados.ToJsonString());
+            return arquivo;
+        }
+
+        /// <summary>Liga o servidor e o aparelho; com carregar, abre o app até a tela inicial</summary>
+        public static void Iniciar(string tipoPromocao = "COMBINADO", Action<JsonObject> mudar = null, bool carregar = true, bool esperarInicio = true)
+        {
+            Servidor?.Parar();
+            Servidor = new Servidor.Servidor("http://127.0.0.1:" + porta++, Dados(tipoPromocao, mudar));
+            Servidor.Iniciar();
+            Environment.SetEnvironmentVariable("LANBEVIK_SERVIDOR", Servidor.Endereco);
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("lanbevik-home").FullName);
+            Telefone.iOS = false;
+            Telefone.UsuarioFacebook = "100001";
+            if (carregar) Reiniciar(esperarInicio); else SemApp();
+        }
+
+        /// <summary>Fecha o app e abre de novo, com o mesmo servidor e os mesmos arquivos salvos</summary>
+        public static void Reiniciar(bool esperarInicio = true)
+        {
+            Telefone.Ligar();
+            ZerarEstaticos();
+            while (Telefone.Respostas.TryDequeue(out _)) { }
+            while (Telefone.Alertas.TryDequeue(out _)) { }
+            Telefone.Carregar();
+            if (esperarInicio)
+                Assert.True(Telefone.Esperar(() => Telefone.PaginaAtual is CardapioPage || Telefone.PaginaAtual is PromocaoPage), Telefone.Tela);
+        }
+
+        /// <summary>Só a plataforma, sem app, para as regras que usam o Xamarin.Forms</summary>
+        public static void SemApp()
+        {
+            Telefone.Ligar();
+            ZerarEstaticos();
+        }
+
+        static List<(FieldInfo campo, object valor)> inicio;
+        static readonly MethodInfo clonar = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        static object Copia(object valor)
+        {
+            if (valor == null || valor is string || valor.GetType().IsValueType) return valor;
+            if (valor is BindableObject) return Activator.CreateInstance(valor.GetType());
+            return clonar.Invoke(valor, null);
+        }
+
+        /// <summary>Os estáticos do app voltam ao valor com que o processo começou</summary>
+        public static void ZerarEstaticos()
+        {
+            if (inicio == null)
+            {
+                inicio = new List<(FieldInfo, object)>();
+                foreach (var tipo in typeof(App).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters && !t.Name.Contains('<')))
+                {
+                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(tipo.TypeHandle);
+                    foreach (var campo in tipo.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!campo.IsLiteral && !campo.IsInitOnly) inicio.Add((campo, Copia(campo.GetValue(null))));
+                }
+            }
+            foreach (var (campo, valor) in inicio) campo.SetValue(null, Copia(valor));
+        }
+
+        public static void SalvarCadastro(string json)
+        {
+            new SaveAndLoad().SaveText("configapp.json", json);
+        }
+
+        /// <summary>Um pedido do servidor, como o caixa do restaurante o chama</summary>
+        public static string Caixa(string caminhoEConsulta)
+        {
+            return new HttpClient().GetStringAsync(Servidor.Endereco + caminhoEConsulta).Result;
+        }
+    }
+}
