@@ -40,6 +40,8 @@ namespace LanbeVik.Servidor
         readonly HttpListener listener = new HttpListener();
         bool aberto;
         public string Endereco { get; }
+        /// <summary>Onde o servidor escreve o que recebe e os emails que "envia"</summary>
+        public TextWriter Saida { get; set; } = Console.Out;
 
         public Servidor(string endereco, string arquivoDados)
         {
@@ -103,7 +105,7 @@ namespace LanbeVik.Servidor
             }
             catch (Exception e)
             {
-                Console.WriteLine("[servidor] erro: " + e.Message);
+                Mostrar("erro: " + e.Message);
                 resposta.StatusCode = 500;
             }
             resposta.Close();
@@ -155,7 +157,7 @@ namespace LanbeVik.Servidor
             return cliente;
         }
 
-        static void Mostrar(string texto) => Console.WriteLine("[servidor] " + texto);
+        void Mostrar(string texto) => Saida.WriteLine("[servidor] " + texto);
 
         // ---- restaurante
 
@@ -425,7 +427,7 @@ namespace LanbeVik.Servidor
 
         // ---- email
 
-        static string EnviaEmail(string mensagem)
+        string EnviaEmail(string mensagem)
         {
             Mostrar("email ao restaurante: " + mensagem);
             return "Email enviado: " + mensagem;

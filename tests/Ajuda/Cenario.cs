@@ -14,6 +14,10 @@ namespace LanbeVik.Tests
     {
         static int porta = 5200;
         public static Servidor.Servidor Servidor { get; private set; }
+        static StringWriter saida;
+
+        /// <summary>O que o servidor escreveu (pedidos recebidos, emails enviados)</summary>
+        public static string SaidaDoServidor => saida.ToString();
 
         /// <summary>Dados do servidor com a promoção do tipo pedido valendo todos os dias</summary>
         public static string Dados(string tipoPromocao = "COMBINADO", Action<JsonObject> mudar = null)
@@ -32,6 +36,8 @@ namespace LanbeVik.Tests
         {
             Servidor?.Parar();
             Servidor = new Servidor.Servidor("http://127.0.0.1:" + porta++, Dados(tipoPromocao, mudar));
+            saida = new StringWriter();
+            Servidor.Saida = TextWriter.Synchronized(saida);
             Servidor.Iniciar();
             Environment.SetEnvironmentVariable("LANBEVIK_SERVIDOR", Servidor.Endereco);
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("lanbevik-home").FullName);
@@ -88,6 +94,26 @@ namespace LanbeVik.Tests
         public static void SalvarCadastro(string json)
         {
             new SaveAndLoad().SaveText("configapp.json", json);
+        }
+
+        /// <summary>Um cliente cadastrado por email e já validado, pelo serviço; devolve o IdCliente</summary>
+        public static string CadastrarEmail(string email = "carla@exemplo.com", string senha = "segredo1", string nome = "Carla+Dias")
+        {
+            Caixa($"/jsonwebservice/cadastraemail.aspx?email={email}&nome={nome}&telefone=22999990000&senha={senha}");
+            var link = SaidaDoServidor.Split('\n').Last(l => l.Contains("validaemail.aspx")).Split(' ').Last().Trim();
+            new HttpClient().GetStringAsync(link).Wait();
+            var cliente = System.Text.Json.Nodes.JsonNode.Parse(Caixa($"/jsonwebservice/logarusandoemail.aspx?email={email}&senha={senha}"));
+            return (string)cliente["IdCliente"];
+        }
+
+        /// <summary>O app com um cadastro de email salvo (como depois de um login), até o cardápio</summary>
+        public static void EntrarComEmailSalvo(string tipoPromocao = "COMBINADO", Action<JsonObject> mudar = null)
+        {
+            Iniciar(tipoPromocao, mudar, carregar: false);
+            var id = CadastrarEmail();
+            SalvarCadastro("{\"IdCliente\":\"" + id + "\",\"LoginFacebook\":false,\"Email\":\"carla@exemplo.com\",\"Senha\":\"segredo1\"}");
+            Reiniciar();
+            Assert.True(Telefone.Esperar(() => Aplicativo.ClienteFb.EstaLogado && Telefone.PaginasNaTela().Any(p => p is MasterPage)), Telefone.Tela);
         }
 
         /// <summary>Um pedido do servidor, como o caixa do restaurante o chama</summary>

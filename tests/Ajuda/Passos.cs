@@ -113,6 +113,16 @@ namespace LanbeVik.Tests
             Telefone.Executar(() => lista.SelectedItem = item);
         }
 
+        /// <summary>O botão de voltar do aparelho</summary>
+        public static void Voltar()
+        {
+            Telefone.Executar(() =>
+            {
+                if (Telefone.App.NavigationProxy.ModalStack.Count > 0) Telefone.App.NavigationProxy.PopModalAsync();
+                else Telefone.PaginasNaTela().OfType<NavigationPage>().Last().PopAsync();
+            });
+        }
+
         public static void Aba(string titulo)
         {
             Telefone.Executar(() =>

@@ -1,0 +1,94 @@
+using LanbeVik.Plataforma;
+using LanbeVik.View;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LanbeVik.Tests
+{
+    /// <summary>A partida do app, o menu lateral e as chamadas do App</summary>
+    public class InicioTests
+    {
+        [Fact]
+        public void CarregaEMostraAsAbasNaPromocao()
+        {
+            // Com o servidor fora do ar, o app fica na tela de carregamento
+            Cenario.Iniciar(carregar: false);
+            var endereco = Cenario.Servidor.Endereco;
+            Cenario.Servidor.Parar();
+            Cenario.Reiniciar(esperarInicio: false);
+            Passos.Ver("Obtendo cardápio e promoções. Aguarde...");
+            Thread.Sleep(500);
+            Passos.Ver("Obtendo cardápio e promoções. Aguarde...");
+
+            new Servidor.Servidor(endereco, Cenario.Dados()).Iniciar();
+            Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
+            var abas = Telefone.Executar(() => Telefone.PaginasNaTela().OfType<HomePage>().Single().Children.Select(p => p.Title).ToList());
+            Assert.Equal(new[] { "Cardápio", "Promoção", "Meu Pedido" }, abas);
+            Passos.Ver("Combinado do dia");
+        }
+
+        [Fact]
+        public void SemPromocaoAbreNoCardapio()
+        {
+            Cenario.Iniciar("NENHUMA");
+            Assert.IsType<CardapioPage>(Telefone.Executar(() => Telefone.PaginaAtual));
+        }
+
+        [Fact]
+        public void CadastroSalvoMostraOLoginPrimeiroEEntra()
+        {
+            Cenario.Iniciar(carregar: false);
+            var id = Cenario.CadastrarEmail();
+            Cenario.SalvarCadastro("{\"IdCliente\":\"" + id + "\",\"LoginFacebook\":false,\"Email\":\"carla@exemplo.com\",\"Senha\":\"segredo1\"}");
+            Cenario.Reiniciar(esperarInicio: false);
+            Assert.IsType<LoginPage>(Telefone.Executar(() => Telefone.PaginaAtual));
+            Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
+            Assert.True(Aplicativo.ClienteFb.EstaLogado);
+            Assert.Equal("Carla", Aplicativo.ClienteFb.Nome);
+        }
+
+        [Fact]
+        public void MenuLateral()
+        {
+            Cenario.EntrarComEmailSalvo();
+            Telefone.Executar(() => Telefone.PaginasNaTela().OfType<MasterPage>().Single().IsPresented = true);
+            Passos.Ver("Bem vindo, Carla!");
+
+            Passos.Menu("Sobre o app");
+            Passos.Esperar(() => Telefone.PaginaAtual is AboutPage);
+            Passos.Voltar();
+            Passos.Menu("Pedidos realizados");
+            Passos.Esperar(() => Telefone.PaginaAtual is AguardaPedidoPage);
+            Passos.Voltar();
+
+            Passos.Responder(false);
+            Passos.Menu("Sair");
+            Passos.Alerta("Deseja mesmo sair?");
+            Assert.True(Aplicativo.ClienteFb.EstaLogado);
+            Assert.NotEqual("", new SaveAndLoad().LoadText("configapp.json"));
+
+            Passos.Menu("Sair");
+            Passos.Alerta("As mudanças só teram efeito quando o aplicativo for reinicializado");
+            Assert.False(Aplicativo.ClienteFb.EstaLogado);
+            Assert.Null(Aplicativo.ClienteFb.IdCliente);
+            Assert.Equal("", new SaveAndLoad().LoadText("configapp.json"));
+        }
+
+        [Fact]
+        public void GetMainPageESuccessfulLoginAction()
+        {
+            Cenario.Iniciar(carregar: false);
+            Telefone.Executar(() => Assert.IsType<MasterPage>(((NavigationPage)App.Instance.GetMainPage()).RootPage));
+
+            Cenario.SalvarCadastro("{\"IdCliente\":\"7\",\"LoginFacebook\":false}");
+            Cenario.SemApp();
+            Telefone.Executar(() => Assert.IsType<LoginPage>(((NavigationPage)App.Instance.GetMainPage()).RootPage));
+
+            Cenario.Iniciar();
+            Telefone.Executar(() => NavegacaoPage.NavegacaoAtual.PushAsync(new AboutPage()));
+            Passos.Esperar(() => Telefone.PaginaAtual is AboutPage);
+            Telefone.Executar(() => App.Instance.SuccessfulLoginAction());
+            Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
+        }
+    }
+}
