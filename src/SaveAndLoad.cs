@@ -26,7 +26,7 @@ namespace LanbeVik
 
 		static String Caminho(String filename)
 		{
-			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), filename);
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), filename);
 		}
 	}
 }

@@ -60,9 +60,10 @@ namespace LanbeVik.Plataforma
                 SynchronizationContext.SetSynchronizationContext(new Contexto(minhaFila));
                 foreach (var acao in minhaFila.GetConsumingEnumerable())
                 {
+                    if (minhaFila != fila) break;
                     try { acao(); }
                     catch (Exception e) { Console.WriteLine("[erro] " + e); }
-                    if (minhaFila == fila && App != null) Atualizar();
+                    if (App != null) Atualizar();
                 }
             }) { IsBackground = true, Name = "principal" };
             principal.Start();

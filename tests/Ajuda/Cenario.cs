@@ -40,6 +40,7 @@ namespace LanbeVik.Tests
             Servidor.Saida = TextWriter.Synchronized(saida);
             Servidor.Iniciar();
             Environment.SetEnvironmentVariable("LANBEVIK_SERVIDOR", Servidor.Endereco);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("lanbevik-home").FullName);
             Telefone.iOS = false;
             Telefone.UsuarioFacebook = "100001";
