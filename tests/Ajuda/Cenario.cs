@@ -48,10 +48,11 @@ namespace LanbeVik.Tests
         }
 
         /// <summary>Fecha o app e abre de novo, com o mesmo servidor e os mesmos arquivos salvos</summary>
-        public static void Reiniciar(bool esperarInicio = true)
+        public static void Reiniciar(bool esperarInicio = true, Action antesDeCarregar = null)
         {
             Telefone.Ligar();
             ZerarEstaticos();
+            antesDeCarregar?.Invoke();
             while (Telefone.Respostas.TryDequeue(out _)) { }
             while (Telefone.Alertas.TryDequeue(out _)) { }
             Telefone.Carregar();
