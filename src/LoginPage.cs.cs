@@ -418,12 +418,12 @@ namespace LanbeVik
 				}
 
 
+				await ControleAutenticacao.CompletaLoginEmail(logado);
+
 				lblBemVindo.Text = string.Format ("Bem vindo, {0}!", Aplicativo.ClienteFb.Nome);
 				lblLoad.Text = "Aguarde alguns instantes...";
 
 				Content = ContentBoasVindas();
-
-				await ControleAutenticacao.CompletaLoginEmail(logado);
 
 				await ControleAutenticacao.MoverParaPagina();
 

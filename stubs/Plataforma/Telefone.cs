@@ -33,6 +33,8 @@ namespace LanbeVik.Plataforma
         public static bool iOS = Environment.GetEnvironmentVariable("LANBEVIK_PLATAFORMA") == "iOS";
         public static App App { get; private set; }
         public static string Tela { get; private set; } = "";
+        /// <summary>Cada tela mostrada desde que o aparelho ligou</summary>
+        public static readonly ConcurrentQueue<string> Historico = new ConcurrentQueue<string>();
 
         public static void Main(string[] args)
         {
@@ -54,6 +56,7 @@ namespace LanbeVik.Plataforma
             var minhaFila = fila = new BlockingCollection<Action>();
             naTela = new List<Page>();
             ultimaTela = Tela = "";
+            Historico.Clear();
             App = null;
             principal = new Thread(() =>
             {
@@ -189,6 +192,7 @@ namespace LanbeVik.Plataforma
             if (Tela != ultimaTela)
             {
                 ultimaTela = Tela;
+                Historico.Enqueue(Tela);
                 Console.WriteLine("[tela]" + Environment.NewLine + Tela);
             }
         }

@@ -118,6 +118,14 @@ namespace LanbeVik.Tests
             Assert.True(Telefone.Esperar(() => Aplicativo.ClienteFb.EstaLogado && Telefone.PaginasNaTela().Any(p => p is MasterPage)), Telefone.Tela);
         }
 
+        /// <summary>Um token do Facebook do servidor para o usuário, como o diálogo de login o dá</summary>
+        public static string TokenFacebook(string usuario)
+        {
+            var resposta = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false })
+                .GetAsync(Servidor.Endereco + "/dialog/oauth/?client_id=x&redirect_uri=http://localhost/&scope=email&response_type=token&usuario=" + usuario).Result;
+            return System.Web.HttpUtility.ParseQueryString(resposta.Headers.Location.Fragment.TrimStart('#'))["access_token"];
+        }
+
         /// <summary>Um pedido do servidor, como o caixa do restaurante o chama</summary>
         public static string Caixa(string caminhoEConsulta)
         {

@@ -16,6 +16,12 @@ namespace LanbeVik.Tests
             Assert.True(Telefone.Esperar(() => Telefone.Tela.Contains(texto), segundos), "Não apareceu \"" + texto + "\" na tela:\n" + Telefone.Tela);
         }
 
+        /// <summary>Espera o texto ter aparecido em alguma tela desde que o aparelho ligou</summary>
+        public static void Viu(string texto, double segundos = 15)
+        {
+            Assert.True(Telefone.Esperar(() => Telefone.Historico.Any(t => t.Contains(texto)), segundos), "Não apareceu \"" + texto + "\" em tela alguma");
+        }
+
         public static void NaoVer(string texto)
         {
             Assert.DoesNotContain(texto, Telefone.Executar(() => Telefone.Tela));
