@@ -31,8 +31,7 @@ namespace LanbeVik
             };
             todosPedidos.Clicked += (object sender, EventArgs e) =>
             {
-                Navigation.PushAsync(MasterPage.Instance);
-                Navigation.RemovePage(this);
+                View.NavegacaoPage.NavegacaoAtual.MoverParaMasterPage();
             };
 
             if (Aplicativo.PedidoPendente.Pendente && Aplicativo.ExibeInicioPedidosRealizados)

@@ -119,6 +119,18 @@ namespace LanbeVik.Tests
             Telefone.Executar(() => lista.SelectedItem = item);
         }
 
+        /// <summary>Toca numa entrada (foco) ou sai dela</summary>
+        public static void Focar(string placeholder, bool foco = true)
+        {
+            var entrada = Achar<Entry>(e => e.Placeholder == placeholder);
+            Telefone.Executar(() => entrada.SetValue(VisualElement.IsFocusedPropertyKey, foco));
+        }
+
+        public static void LimparAlertas()
+        {
+            while (Telefone.Alertas.TryDequeue(out _)) { }
+        }
+
         /// <summary>O botão de voltar do aparelho</summary>
         public static void Voltar()
         {
