@@ -16,6 +16,15 @@ namespace LanbeVik.Tests
             Passos.Esperar(() => Telefone.PaginaAtual is LoginPage);
         }
 
+        /// <summary>No LoginPage: entrar usando email, com o email e a senha da Carla</summary>
+        internal static void EntrarComEmail()
+        {
+            Passos.Tocar("Entre usando email");
+            Passos.Digitar("Email", "carla@exemplo.com");
+            Passos.Digitar("Senha", "segredo1");
+            Passos.Tocar("Entrar");
+        }
+
         static void MenuComNome(string nome)
         {
             Passos.Esperar(() => !(Telefone.PaginaAtual is LoginPage) && Telefone.PaginasNaTela().Any(p => p is MasterPage));
@@ -100,10 +109,7 @@ namespace LanbeVik.Tests
             Cenario.Iniciar();
             Cenario.Caixa("/jsonwebservice/cadastraemail.aspx?email=carla@exemplo.com&nome=Carla&telefone=22999990000&senha=segredo1");
             AbrirLogin();
-            Passos.Tocar("Entre usando email");
-            Passos.Digitar("Email", "carla@exemplo.com");
-            Passos.Digitar("Senha", "segredo1");
-            Passos.Tocar("Entrar");
+            EntrarComEmail();
             Passos.Ver("Email ainda não validado. Verifique sua caixa de entrada do email");
 
             Cenario.CadastrarEmail();
@@ -141,10 +147,7 @@ namespace LanbeVik.Tests
                 ["id_restaurante"] = "1"
             })).Wait();
             AbrirLogin();
-            Passos.Tocar("Entre usando email");
-            Passos.Digitar("Email", "carla@exemplo.com");
-            Passos.Digitar("Senha", "segredo1");
-            Passos.Tocar("Entrar");
+            EntrarComEmail();
             Passos.Esperar(() => Telefone.PaginaAtual is AguardaPedidoPage);
             Assert.True(Aplicativo.PedidoPendente.Pendente);
         }
@@ -223,10 +226,7 @@ namespace LanbeVik.Tests
             Passos.Alerta("Faça o login.");
             Passos.Esperar(() => Telefone.PaginaAtual is LoginPage);
 
-            Passos.Tocar("Entre usando email");
-            Passos.Digitar("Email", "carla@exemplo.com");
-            Passos.Digitar("Senha", "segredo1");
-            Passos.Tocar("Entrar");
+            EntrarComEmail();
             Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
             Telefone.Executar(() => ((IMenuItemController)botao).Activate());
             Passos.Ver("Bem vindo, Carla!");

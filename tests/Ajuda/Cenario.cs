@@ -4,6 +4,9 @@ using LanbeVik.Plataforma;
 using Xamarin.Forms;
 using Xunit;
 
+// O app guarda seu estado em estáticos: um teste de cada vez
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LanbeVik.Tests
 {
     /// <summary>
