@@ -22,7 +22,6 @@ namespace LanbeVik.Plataforma
         static BlockingCollection<Action> fila;
         static Thread principal;
         static List<Page> naTela = new List<Page>();
-        static string ultimaTela = "";
         static readonly object assinante = new object();
 
         /// <summary>Respostas dos próximos alertas (sem resposta, o botão de aceitar)</summary>
@@ -55,7 +54,7 @@ namespace LanbeVik.Plataforma
             MessagingCenter.Subscribe<Page, AlertArguments>(assinante, Page.AlertSignalName, MostrarAlerta);
             var minhaFila = fila = new BlockingCollection<Action>();
             naTela = new List<Page>();
-            ultimaTela = Tela = "";
+            Tela = "";
             Historico.Clear();
             App = null;
             principal = new Thread(() =>
@@ -97,7 +96,7 @@ namespace LanbeVik.Plataforma
             catch (InvalidOperationException) { }
         }
 
-        public static void Postar(Action acao) => Postar(fila, acao);
+        static void Postar(Action acao) => Postar(fila, acao);
 
         public static T Executar<T>(Func<T> funcao)
         {
@@ -163,11 +162,6 @@ namespace LanbeVik.Plataforma
             if (elemento is Page pagina) pagina.IsPlatformEnabled = true;
             foreach (var filho in ((IElementController)elemento).LogicalChildren.OfType<Page>())
                 Habilitar(filho);
-            if (elemento is MasterDetailPage menu)
-            {
-                Habilitar(menu.Master);
-                Habilitar(menu.Detail);
-            }
         }
 
         static void Atualizar()
@@ -188,10 +182,10 @@ namespace LanbeVik.Plataforma
                     if (pagina is LoginFacebookPage) EntrarComFacebook();
                 }
             }
-            Tela = string.Join(Environment.NewLine, naTela.Select(Texto).Where(t => t != ""));
-            if (Tela != ultimaTela)
+            var tela = string.Join(Environment.NewLine, naTela.Select(Texto).Where(t => t != ""));
+            if (tela != Tela)
             {
-                ultimaTela = Tela;
+                Tela = tela;
                 Historico.Enqueue(Tela);
                 Console.WriteLine("[tela]" + Environment.NewLine + Tela);
             }
@@ -238,16 +232,16 @@ namespace LanbeVik.Plataforma
             {
                 if (lista.IsGroupingEnabled)
                 {
-                    linhas.Add("# " + Celula(lista.GroupHeaderTemplate, item, item));
-                    foreach (var linha in (System.Collections.IEnumerable)item) linhas.Add("- " + Celula(lista.ItemTemplate, linha, linha));
+                    linhas.Add("# " + Celula(lista.GroupHeaderTemplate, item));
+                    foreach (var linha in (System.Collections.IEnumerable)item) linhas.Add("- " + Celula(lista.ItemTemplate, linha));
                 }
-                else linhas.Add("- " + Celula(lista.ItemTemplate, item, item));
+                else linhas.Add("- " + Celula(lista.ItemTemplate, item));
             }
         }
 
-        static string Celula(DataTemplate modelo, object item, object semModelo)
+        static string Celula(DataTemplate modelo, object item)
         {
-            if (modelo == null) return Convert.ToString(semModelo);
+            if (modelo == null) return Convert.ToString(item);
             var celula = (Cell)modelo.CreateContent();
             celula.BindingContext = item;
             var partes = new List<string>();
