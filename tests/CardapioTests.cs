@@ -38,11 +38,10 @@ namespace LanbeVik.Tests
         public void FalhaAoBaixarAvisaETentaDeNovoEm3Segundos()
         {
             Cenario.Iniciar();
-            var endereco = Cenario.Servidor.Endereco;
             Cenario.Servidor.Parar();
             Telefone.Executar(() => View.NavegacaoPage.NavegacaoAtual.PushAsync(new CardapioPage(MasterPage._instance)));
             Passos.Alerta("Erro ao obter cardápio");
-            new Servidor.Servidor(endereco, Cenario.Dados()).Iniciar();
+            Cenario.ReligarServidor();
             Thread.Sleep(1500);
             Passos.NaoVer("# Temaki");
             Passos.Ver("# Temaki", 5);

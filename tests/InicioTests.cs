@@ -13,14 +13,13 @@ namespace LanbeVik.Tests
         {
             // Com o servidor fora do ar, o app fica na tela de carregamento
             Cenario.Iniciar(carregar: false);
-            var endereco = Cenario.Servidor.Endereco;
             Cenario.Servidor.Parar();
             Cenario.Reiniciar(esperarInicio: false);
             Passos.Ver("Obtendo cardápio e promoções. Aguarde...");
             Thread.Sleep(500);
             Passos.Ver("Obtendo cardápio e promoções. Aguarde...");
 
-            new Servidor.Servidor(endereco, Cenario.Dados()).Iniciar();
+            Cenario.ReligarServidor();
             Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
             var abas = Telefone.Executar(() => Telefone.PaginasNaTela().OfType<HomePage>().Single().Children.Select(p => p.Title).ToList());
             Assert.Equal(new[] { "Cardápio", "Promoção", "Meu Pedido" }, abas);
@@ -39,7 +38,7 @@ namespace LanbeVik.Tests
         {
             Cenario.Iniciar(carregar: false);
             var id = Cenario.CadastrarEmail();
-            Cenario.SalvarCadastro("{\"IdCliente\":\"" + id + "\",\"LoginFacebook\":false,\"Email\":\"carla@exemplo.com\",\"Senha\":\"segredo1\"}");
+            Cenario.SalvarCadastroEmail(id);
             Cenario.Reiniciar(esperarInicio: false);
             Assert.IsType<LoginPage>(Telefone.Executar(() => Telefone.PaginaAtual));
             Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
@@ -51,7 +50,7 @@ namespace LanbeVik.Tests
         public void MenuLateral()
         {
             Cenario.EntrarComEmailSalvo();
-            Telefone.Executar(() => Telefone.PaginasNaTela().OfType<MasterPage>().Single().IsPresented = true);
+            Passos.AbrirMenu();
             Passos.Ver("Bem vindo, Carla!");
 
             Passos.Menu("Sobre o app");

@@ -28,7 +28,7 @@ namespace LanbeVik.Tests
         static void MenuComNome(string nome)
         {
             Passos.Esperar(() => !(Telefone.PaginaAtual is LoginPage) && Telefone.PaginasNaTela().Any(p => p is MasterPage));
-            Telefone.Executar(() => Telefone.PaginasNaTela().OfType<MasterPage>().Single().IsPresented = true);
+            Passos.AbrirMenu();
             Passos.Ver("Bem vindo, " + nome + "!");
         }
 
@@ -124,7 +124,7 @@ namespace LanbeVik.Tests
             Assert.True(Aplicativo.ClienteFb.EstaLogado);
 
             // Depois de sair, o formulário volta preenchido
-            Telefone.Executar(() => Telefone.PaginasNaTela().OfType<MasterPage>().Single().IsPresented = true);
+            Passos.AbrirMenu();
             Passos.Menu("Sair");
             Passos.Alerta("As mudanças só teram efeito");
             AbrirLogin();
@@ -141,11 +141,7 @@ namespace LanbeVik.Tests
         {
             Cenario.Iniciar();
             var id = Cenario.CadastrarEmail();
-            new HttpClient().PostAsync(Cenario.Servidor.Endereco + "/jsonwebservice/processapedido.aspx", new FormUrlEncodedContent(new Dictionary<string, string>
-            {
-                ["jsonString"] = "{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":false,\"ValorTotalPedido\":\"30\"}",
-                ["id_restaurante"] = "1"
-            })).Wait();
+            Cenario.PostarPedido("{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":false,\"ValorTotalPedido\":\"30\"}");
             AbrirLogin();
             EntrarComEmail();
             Passos.Esperar(() => Telefone.PaginaAtual is AguardaPedidoPage);

@@ -33,12 +33,6 @@ namespace LanbeVik.Tests
             Passos.Tocar("Finalizar compra");
         }
 
-        static void PostarPedido(string json)
-        {
-            new HttpClient().PostAsync(Cenario.Servidor.Endereco + "/jsonwebservice/processapedido.aspx", new FormUrlEncodedContent(
-                new Dictionary<string, string> { ["jsonString"] = json, ["id_restaurante"] = "1" })).Wait();
-        }
-
         [Fact]
         public void FinalizarPedeLoginEValorMinimo()
         {
@@ -87,7 +81,7 @@ namespace LanbeVik.Tests
         public void Confirmacao()
         {
             PedidoPronto();
-            PostarPedido("{\"IdCliente\":\"" + Aplicativo.ClienteFb.IdCliente + "\",\"ReceberEmCasa\":true,\"Cidade\":\"Rio das Ostras\",\"Bairro\":\"COSTAZUL\",\"Logradouro\":\"Rua A\",\"NumeroLogradouro\":\"7\",\"DetalheEndereco\":\"casa 2\"}");
+            Cenario.PostarPedido("{\"IdCliente\":\"" + Aplicativo.ClienteFb.IdCliente + "\",\"ReceberEmCasa\":true,\"Cidade\":\"Rio das Ostras\",\"Bairro\":\"COSTAZUL\",\"Logradouro\":\"Rua A\",\"NumeroLogradouro\":\"7\",\"DetalheEndereco\":\"casa 2\"}");
             Finalizar();
             Passos.Esperar(() => Telefone.PaginaAtual is ConfirmacaoPedidoPage);
             var picker = Passos.Achar<Picker>(p => true);
@@ -202,11 +196,10 @@ namespace LanbeVik.Tests
         {
             PedidoPronto();
             Finalizar();
-            var endereco = Cenario.Servidor.Endereco;
             Cenario.Servidor.Parar();
             ConfirmarEntrega();
             Passos.Ver("Sem conexão. Enviaremos o pedido novamente em 5 segundos. Aguarde...");
-            new Servidor.Servidor(endereco, Cenario.Dados()).Iniciar();
+            Cenario.ReligarServidor();
             Passos.Ver("Pedido recebido! Aguardando o restaurante.", 10);
         }
 
@@ -219,8 +212,8 @@ namespace LanbeVik.Tests
             Passos.Voltar();
 
             var id = Aplicativo.ClienteFb.IdCliente;
-            PostarPedido("{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":true,\"Cidade\":\"Rio das Ostras\",\"Bairro\":\"CENTRO\",\"Logradouro\":\"Rua A\",\"NumeroLogradouro\":\"7\",\"ValorTotalPedido\":\"34\",\"FormaPagamento\":\"Dinheiro\",\"ListaItensPedido\":[{\"IdProduto\":4,\"QuantidadePedida\":2}],\"ListaItensPromocao\":[{\"IdProduto\":2,\"QuantidadePedida\":10}]}");
-            PostarPedido("{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":false,\"ValorTotalPedido\":\"20\",\"FormaPagamento\":\"Ticket Restaurante\",\"ListaItensPedido\":[],\"ListaItensPromocao\":[]}");
+            Cenario.PostarPedido("{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":true,\"Cidade\":\"Rio das Ostras\",\"Bairro\":\"CENTRO\",\"Logradouro\":\"Rua A\",\"NumeroLogradouro\":\"7\",\"ValorTotalPedido\":\"34\",\"FormaPagamento\":\"Dinheiro\",\"ListaItensPedido\":[{\"IdProduto\":4,\"QuantidadePedida\":2}],\"ListaItensPromocao\":[{\"IdProduto\":2,\"QuantidadePedida\":10}]}");
+            Cenario.PostarPedido("{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":false,\"ValorTotalPedido\":\"20\",\"FormaPagamento\":\"Ticket Restaurante\",\"ListaItensPedido\":[],\"ListaItensPromocao\":[]}");
             Cenario.Caixa("/caixa/atender?pedido=1&aceitar=false&motivo=Sem%20entregador");
 
             Passos.Menu("Pedidos realizados");
@@ -248,8 +241,8 @@ namespace LanbeVik.Tests
         {
             Cenario.Iniciar(carregar: false);
             var id = Cenario.CadastrarEmail();
-            PostarPedido("{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":false,\"ValorTotalPedido\":\"20\",\"ListaItensPedido\":[],\"ListaItensPromocao\":[]}");
-            Cenario.SalvarCadastro("{\"IdCliente\":\"" + id + "\",\"LoginFacebook\":false,\"Email\":\"carla@exemplo.com\",\"Senha\":\"segredo1\"}");
+            Cenario.PostarPedido("{\"IdCliente\":\"" + id + "\",\"ReceberEmCasa\":false,\"ValorTotalPedido\":\"20\",\"ListaItensPedido\":[],\"ListaItensPromocao\":[]}");
+            Cenario.SalvarCadastroEmail(id);
             Cenario.Reiniciar(esperarInicio: false);
             Passos.Esperar(() => Telefone.PaginaAtual is AguardaPedidoPage);
             Passos.TocarNaBarra("Início");

@@ -18,6 +18,7 @@ namespace LanbeVik.Tests
         static int porta = 5200;
         public static Servidor.Servidor Servidor { get; private set; }
         static StringWriter saida;
+        static string dadosDoServidor;
 
         /// <summary>O que o servidor escreveu (pedidos recebidos, emails enviados)</summary>
         public static string SaidaDoServidor => saida.ToString();
@@ -38,16 +39,27 @@ namespace LanbeVik.Tests
         public static void Iniciar(string tipoPromocao = "COMBINADO", Action<JsonObject> mudar = null, bool carregar = true, bool esperarInicio = true)
         {
             Servidor?.Parar();
-            Servidor = new Servidor.Servidor("http://127.0.0.1:" + porta++, Dados(tipoPromocao, mudar));
+            dadosDoServidor = Dados(tipoPromocao, mudar);
             saida = new StringWriter();
-            Servidor.Saida = TextWriter.Synchronized(saida);
-            Servidor.Iniciar();
+            LigarServidor("http://127.0.0.1:" + porta++);
             Environment.SetEnvironmentVariable("LANBEVIK_SERVIDOR", Servidor.Endereco);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("lanbevik-home").FullName);
             Telefone.iOS = false;
             Telefone.UsuarioFacebook = "100001";
             if (carregar) Reiniciar(esperarInicio); else SemApp();
+        }
+
+        static void LigarServidor(string endereco)
+        {
+            Servidor = new Servidor.Servidor(endereco, dadosDoServidor) { Saida = TextWriter.Synchronized(saida) };
+            Servidor.Iniciar();
+        }
+
+        /// <summary>O servidor volta ao ar no mesmo endereço e com os mesmos dados (clientes e pedidos novos)</summary>
+        public static void ReligarServidor()
+        {
+            LigarServidor(Servidor.Endereco);
         }
 
         /// <summary>Fecha o app e abre de novo, com o mesmo servidor e os mesmos arquivos salvos</summary>
@@ -101,6 +113,12 @@ namespace LanbeVik.Tests
             new SaveAndLoad().SaveText("configapp.json", json);
         }
 
+        /// <summary>O cadastro de email da Carla salvo no aparelho, como depois de um login</summary>
+        public static void SalvarCadastroEmail(string id)
+        {
+            SalvarCadastro("{\"IdCliente\":\"" + id + "\",\"LoginFacebook\":false,\"Email\":\"carla@exemplo.com\",\"Senha\":\"segredo1\"}");
+        }
+
         /// <summary>Um cliente cadastrado por email e já validado, pelo serviço; devolve o IdCliente</summary>
         public static string CadastrarEmail(string email = "carla@exemplo.com", string senha = "segredo1", string nome = "Carla+Dias")
         {
@@ -116,7 +134,7 @@ namespace LanbeVik.Tests
         {
             Iniciar(tipoPromocao, mudar, carregar: false);
             var id = CadastrarEmail();
-            SalvarCadastro("{\"IdCliente\":\"" + id + "\",\"LoginFacebook\":false,\"Email\":\"carla@exemplo.com\",\"Senha\":\"segredo1\"}");
+            SalvarCadastroEmail(id);
             Reiniciar();
             Assert.True(Telefone.Esperar(() => Aplicativo.ClienteFb.EstaLogado && Telefone.PaginasNaTela().Any(p => p is MasterPage)), Telefone.Tela);
         }
@@ -127,6 +145,13 @@ namespace LanbeVik.Tests
             var resposta = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false })
                 .GetAsync(Servidor.Endereco + "/dialog/oauth/?client_id=x&redirect_uri=http://localhost/&scope=email&response_type=token&usuario=" + usuario).Result;
             return System.Web.HttpUtility.ParseQueryString(resposta.Headers.Location.Fragment.TrimStart('#'))["access_token"];
+        }
+
+        /// <summary>Um pedido que chega ao servidor, como o app o envia</summary>
+        public static void PostarPedido(string json)
+        {
+            new HttpClient().PostAsync(Servidor.Endereco + "/jsonwebservice/processapedido.aspx", new FormUrlEncodedContent(
+                new Dictionary<string, string> { ["jsonString"] = json, ["id_restaurante"] = "1" })).Wait();
         }
 
         /// <summary>Um pedido do servidor, como o caixa do restaurante o chama</summary>

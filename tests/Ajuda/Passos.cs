@@ -153,12 +153,13 @@ namespace LanbeVik.Tests
         /// <summary>Abre o menu lateral e escolhe uma opção</summary>
         public static void Menu(string opcao)
         {
-            Telefone.Executar(() =>
-            {
-                var menu = Telefone.PaginasNaTela().OfType<MasterDetailPage>().First();
-                menu.IsPresented = true;
-            });
+            AbrirMenu();
             Escolher<string>(s => s == opcao);
+        }
+
+        public static void AbrirMenu()
+        {
+            Telefone.Executar(() => Telefone.PaginasNaTela().OfType<MasterPage>().Single().IsPresented = true);
         }
     }
 }
