@@ -34,6 +34,8 @@ namespace LanbeVik.Plataforma
         public static string Tela { get; private set; } = "";
         /// <summary>Cada tela mostrada desde que o aparelho ligou</summary>
         public static readonly ConcurrentQueue<string> Historico = new ConcurrentQueue<string>();
+        /// <summary>Cada exceção que chegou à thread principal sem tratamento (num aparelho, o app fecharia)</summary>
+        public static readonly ConcurrentQueue<Exception> Erros = new ConcurrentQueue<Exception>();
 
         public static void Main(string[] args)
         {
@@ -56,6 +58,7 @@ namespace LanbeVik.Plataforma
             naTela = new List<Page>();
             Tela = "";
             Historico.Clear();
+            Erros.Clear();
             App = null;
             principal = new Thread(() =>
             {
@@ -64,7 +67,7 @@ namespace LanbeVik.Plataforma
                 {
                     if (minhaFila != fila) break;
                     try { acao(); }
-                    catch (Exception e) { Console.WriteLine("[erro] " + e); }
+                    catch (Exception e) { Erros.Enqueue(e); Console.WriteLine("[erro] " + e); }
                     if (App != null) Atualizar();
                 }
             }) { IsBackground = true, Name = "principal" };

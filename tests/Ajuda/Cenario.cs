@@ -56,9 +56,10 @@ namespace LanbeVik.Tests
             Servidor.Iniciar();
         }
 
-        /// <summary>O servidor volta ao ar no mesmo endereço e com os mesmos dados (clientes e pedidos novos)</summary>
-        public static void ReligarServidor()
+        /// <summary>O servidor volta ao ar no mesmo endereço, com os mesmos dados ou outros (clientes e pedidos novos)</summary>
+        public static void ReligarServidor(string dados = null)
         {
+            dadosDoServidor = dados ?? dadosDoServidor;
             LigarServidor(Servidor.Endereco);
         }
 

@@ -13,13 +13,21 @@ namespace LanbeVik.Tests
         /// <summary>Espera o texto aparecer na tela (falha com a tela que havia)</summary>
         public static void Ver(string texto, double segundos = 15)
         {
-            Assert.True(Telefone.Esperar(() => Telefone.Tela.Contains(texto), segundos), "Não apareceu \"" + texto + "\" na tela:\n" + Telefone.Tela);
+            var viu = Telefone.Esperar(() => Telefone.Tela.Contains(texto), segundos);
+            NaoCaiu();
+            Assert.True(viu, "Não apareceu \"" + texto + "\" na tela:\n" + Telefone.Tela);
         }
 
         /// <summary>Espera o texto ter aparecido em alguma tela desde que o aparelho ligou</summary>
         public static void Viu(string texto, double segundos = 15)
         {
             Assert.True(Telefone.Esperar(() => Telefone.Historico.Any(t => t.Contains(texto)), segundos), "Não apareceu \"" + texto + "\" em tela alguma");
+        }
+
+        /// <summary>Nenhuma exceção chegou à thread principal sem tratamento</summary>
+        public static void NaoCaiu()
+        {
+            Assert.True(Telefone.Erros.IsEmpty, "O app caiu: " + Telefone.Erros.FirstOrDefault());
         }
 
         public static void NaoVer(string texto)
@@ -29,7 +37,9 @@ namespace LanbeVik.Tests
 
         public static void Esperar(Func<bool> condicao, double segundos = 15)
         {
-            Assert.True(Telefone.Esperar(condicao, segundos), "A condição não se cumpriu. Tela:\n" + Telefone.Tela);
+            var cumpriu = Telefone.Esperar(condicao, segundos);
+            NaoCaiu();
+            Assert.True(cumpriu, "A condição não se cumpriu. Tela:\n" + Telefone.Tela);
         }
 
         /// <summary>Espera um alerta com esse título (e o tira da fila)</summary>
