@@ -26,14 +26,14 @@ namespace LanbeVik
 		/// <param name="url">URL.</param>
 		public async Task<string> HttpGetString(string url)
 		{
-			var handler = new System.Net.Http.HttpClientHandler ();
-			var client = new HttpClient (new ModernHttpClient.NativeMessageHandler ());
+			using var handler = new System.Net.Http.HttpClientHandler ();
+			using var client = new HttpClient (new ModernHttpClient.NativeMessageHandler ());
 			try
 			{
 
 				// Any exception, including a network failure, is swallowed and turned into a null
 				// result, so callers must treat null as "no answer".
-				var response = await client.GetAsync(url);
+				using var response = await client.GetAsync(url);
 				var value = await response.Content.ReadAsStringAsync();
 
 				return value;
@@ -59,13 +59,13 @@ namespace LanbeVik
 
 				string pedido = JsonConvert.SerializeObject(new PedidoEnvio ());
 
-				var client = new HttpClient (new ModernHttpClient.NativeMessageHandler ());
+				using var client = new HttpClient (new ModernHttpClient.NativeMessageHandler ());
 				var values = new List<KeyValuePair<string, string>>();
 
 				values.Add(new KeyValuePair<string, string>("jsonString", pedido));
 				values.Add(new KeyValuePair<string, string>("id_restaurante", "1"));
 
-				var response = await client.PostAsync("http://pedidos.example/jsonwebservice/processapedido.aspx", new FormUrlEncodedContent(values));
+				using var response = await client.PostAsync("https://pedidos.example/jsonwebservice/processapedido.aspx", new FormUrlEncodedContent(values));
 				var r = await response.Content.ReadAsStringAsync();
 
 				// Stop is skipped when the request throws, so the timing is recorded only for

@@ -44,13 +44,14 @@ namespace LanbeVik
                     return _quantidadePedida;
             }
             set {
-                // Group limit; it stays zero unless another product with the same QualquerSubtipo
-                // is found, and a zero limit refuses any positive value.
+                // Group limit; it starts at this item's own limit, which is the group's when it is
+                // the only product with its QualquerSubtipo.
                 var QtdEscolhida = 0;
                 var NovaQuantidade = value;
                 if (Restaurante.PromocaoDia.Tipo == "VARIADA")
                 {
                     var quantidadeAnterior = _quantidadePedida;
+                    QtdEscolhida = QuantidadeMaxMin * Restaurante.PromocaoDia.quantidadePromocaoPedidaVefificada;
                     
                     // Only items in this item's group with a different IdProduto change the
                     // totals; every entry for this same product is passed over.
@@ -156,12 +157,12 @@ namespace LanbeVik
 		public string ValorTotalPromocao { get
             {
                 // VARIADA promotions show a placeholder total; other types multiply the count by
-                // ValorPeca, which float.Parse reads with the current culture and throws on
-                // unreadable text.
+                // ValorPeca, which float.Parse reads with a dot decimal and throws on unreadable
+                // text.
                 if (Restaurante.PromocaoDia.Tipo == "VARIADA")
                     return string.Format("R$*");
                 else
-                    return string.Format("R${0}", this.QuantidadePedida * float.Parse(Restaurante.PromocaoDia.ValorPeca));
+                    return string.Format("R${0}", this.QuantidadePedida * float.Parse(Restaurante.PromocaoDia.ValorPeca, System.Globalization.CultureInfo.InvariantCulture));
             } }
 
 		public ItemPromocao()

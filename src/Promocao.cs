@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LanbeVik;
 using LanbeVik.Model;
 
@@ -58,9 +59,9 @@ public class Promocao
             switch (Tipo)
             {
                 case "VARIADA":
-                    // float.Parse uses the current culture, so a stored "2.5" reads differently on
-                    // a comma-decimal device. A null or non-numeric value throws.
-                    return float.Parse(ValorUnico)*quantidadePromocaoPedidaVefificada;
+                    // The stored price uses a dot ("2.5") on any device. A null or non-numeric
+                    // value throws.
+                    return float.Parse(ValorUnico, CultureInfo.InvariantCulture)*quantidadePromocaoPedidaVefificada;
                 // COMBINADO charges per piece across all items. For 3 + 2 pieces at a ValorPeca of
                 // "2.5", the total is 5 × 2.5 = 12.5.
                 case "COMBINADO":
@@ -69,7 +70,7 @@ public class Promocao
                     {
                         quantidadeItens += itemPromocao.QuantidadePedida;
                     }
-                    return quantidadeItens*float.Parse(ValorPeca);
+                    return quantidadeItens*float.Parse(ValorPeca, CultureInfo.InvariantCulture);
                 default:
                     return 0;
             }

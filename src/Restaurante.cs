@@ -2,7 +2,7 @@
  * Downloads and holds the restaurant's data and searches its menu. GetCardapio fetches one JSON
  * document, reads it as an Aplicativo, stores its restaurante and listPrecoBairro in static
  * Aplicativo fields and records the outcome in the shared InfoGetCardapio. GetListCardapioAsync
- * starts that download if it has not run yet and waits for the menu list, which FiltraListCardapio
+ * runs that download until one has succeeded and waits for the menu list, which FiltraListCardapio
  * then searches. The static PromocaoDia and InfoGetCardapio are also read by Pedido and
  * PedidoEnvio.
  */
@@ -151,8 +151,8 @@ namespace LanbeVik
             Aplicativo.ListPrecoBairro = allData.listPrecoBairro;
 
 
-            // Status 1 marks success. GetListCardapioAsync starts a download only while the status
-            // is still the initial 0, so it does not start one after a status of -1.
+            // Status 1 marks success. GetListCardapioAsync downloads again while the status is the
+            // initial 0 or a failed -1.
             InfoGetCardapio.Status = 1;
             InfoGetCardapio.Message = "Ok";
             handle.Stop();
@@ -161,9 +161,9 @@ namespace LanbeVik
         
         public static async Task<List<Produto>> GetListCardapioAsync()
         {
-            if(InfoGetCardapio.Status == 0)
+            while(InfoGetCardapio.Status != 1)
             {
-                GetCardapio();
+                await GetCardapio();
             }
                  
             // Polls every 200 ms until ListaProdutosStatic is non-null, then returns that same

@@ -1,3 +1,4 @@
+using System.Globalization;
 using LanbeVik.Model;
 using LanbeVik.ViewModel;
 using Xunit;
@@ -76,6 +77,15 @@ namespace LanbeVik.Tests
             Assert.Equal(120, Restaurante.PromocaoDia.ValorTotal);
             // Item fixo da VARIADA segue o número de promoções
             Assert.Equal(3, Restaurante.PromocaoDia.ListaItemPromocao[4].QuantidadePedida);
+
+            // Preço guardado com ponto, num aparelho que usa vírgula nos decimais
+            var cultura = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator = ".";
+            Restaurante.PromocaoDia.ValorUnico = "2.5";
+            try { Assert.Equal(7.5f, Restaurante.PromocaoDia.ValorTotal); }
+            finally { CultureInfo.CurrentCulture = cultura; }
         }
 
         [Fact]
@@ -96,6 +106,12 @@ namespace LanbeVik.Tests
             Assert.Equal(1, lista[0].QuantidadePedida);
             Assert.Equal("Quantidade excedida.", Assert.Single(alertas).Titulo);
             Assert.Contains("1 Sushi a mais", alertas[0].Mensagem);
+
+            // Item que é o único do seu grupo: o limite é o dele
+            var unico = Item(6, "Uramaki", 2, "Uramaki");
+            lista.Add(unico);
+            unico.QuantidadePedida = 2;
+            Assert.Equal(2, unico.QuantidadePedida);
         }
 
         [Fact]
@@ -124,6 +140,8 @@ namespace LanbeVik.Tests
             Assert.True(variada.PodeEscolherPromocao());
 
             Assert.True(variada.PodeReduzirQuantidadePromocao(10));
+            // 2 promoções comportam 2 x (4 Sushi + 1 Temaki) = 10 itens escolhidos
+            Assert.True(variada.PodeReduzirQuantidadePromocao(2));
             Assert.False(variada.PodeReduzirQuantidadePromocao(1));
         }
 

@@ -79,7 +79,7 @@ namespace LanbeVik.Control
 
 			while (String.IsNullOrWhiteSpace(verifica)) {
 				Controle con = new Controle();
-				verifica = await con.HttpGetString(String.Format("http://pedidos.example/jsonwebservice/verificacadastrofacebook.aspx?restaurante={0}&facebook={1}", 1, idFacebook));
+				verifica = await con.HttpGetString(String.Format("https://pedidos.example/jsonwebservice/verificacadastrofacebook.aspx?restaurante={0}&facebook={1}", 1, idFacebook));
 			}
 
 			VerificaCadastro vef = JsonConvert.DeserializeObject<VerificaCadastro>(verifica);
@@ -108,13 +108,13 @@ namespace LanbeVik.Control
 
 			string registraPush = "";
 			while (String.IsNullOrWhiteSpace(registraPush) && registrou) {
-				registraPush = await new Controle().HttpGetString(string.Format("http://pedidos.example/jsonwebservice/registraPush.aspx?cliente={0}", ConfigApp.IdCliente));
+				registraPush = await new Controle().HttpGetString(string.Format("https://pedidos.example/jsonwebservice/registraPush.aspx?cliente={0}", ConfigApp.IdCliente));
 			}
-			return true;
+			return registrou;
 		}
 
 		public async Task<ClienteFacebook> LogarUsandoEmail(String email, String senha) {
-			string url = string.Format("http://pedidos.example/jsonwebservice/logarusandoemail.aspx?email={0}&senha={1}", Uri.EscapeDataString(email ?? ""), Uri.EscapeDataString(senha ?? ""));
+			string url = string.Format("https://pedidos.example/jsonwebservice/logarusandoemail.aspx?email={0}&senha={1}", Uri.EscapeDataString(email ?? ""), Uri.EscapeDataString(senha ?? ""));
 
 			string retorno = null;
 			while (retorno == null) {
@@ -149,7 +149,12 @@ namespace LanbeVik.Control
         }
 
 		public async Task MoverParaPagina() {
-			string pedido = await new Controle().HttpGetString(String.Format("http://pedidos.example/jsonwebservice/verificapedidopendente.aspx?cliente={0}&mobileos={1}&appv={2}", ConfigApp.IdCliente, Aplicativo.MobileOS, Aplicativo.AppVersion));
+			string url = String.Format("https://pedidos.example/jsonwebservice/verificapedidopendente.aspx?cliente={0}&mobileos={1}&appv={2}", ConfigApp.IdCliente, Aplicativo.MobileOS, Aplicativo.AppVersion);
+			string pedido = await new Controle().HttpGetString(url);
+
+			while (String.IsNullOrWhiteSpace(pedido)) {
+				pedido = await new Controle().HttpGetString(url);
+			}
 			Aplicativo.PedidoPendente = JsonConvert.DeserializeObject<PedidoPendente>(pedido);
 
 			if (Aplicativo.PedidoPendente.Pendente) {
@@ -210,7 +215,7 @@ namespace LanbeVik.Control
 		}
 
 		public async Task<bool> AutenticaComFacebook() {
-			string url = string.Format("http://pedidos.example/jsonwebservice/GetFacebookGraphWithToken.aspx?cliente={0}&restaurante=1", ConfigApp.IdCliente);
+			string url = string.Format("https://pedidos.example/jsonwebservice/GetFacebookGraphWithToken.aspx?cliente={0}&restaurante=1", ConfigApp.IdCliente);
 
 			try {
 				string json = await new Controle().HttpGetString(url);
@@ -233,7 +238,7 @@ namespace LanbeVik.Control
 			try {
 				string dataExp = dataExpiracaoToken.ToString("dd/MM/yyyy HH:mm:ss");
 
-				string url = String.Format("http://pedidos.example/jsonwebservice/UpdateFacebookToken.aspx?cliente={0}&restaurante=1&token={1}&dataexp={2}", ConfigApp.IdCliente, token, dataExp);
+				string url = String.Format("https://pedidos.example/jsonwebservice/UpdateFacebookToken.aspx?cliente={0}&restaurante=1&token={1}&dataexp={2}", ConfigApp.IdCliente, token, dataExp);
 
 				string retorno = null;
 				while (String.IsNullOrWhiteSpace(retorno)) {

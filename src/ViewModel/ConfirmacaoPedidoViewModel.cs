@@ -392,9 +392,11 @@ namespace LanbeVik.ViewModel
             // BuscaEndereco stays "Aguarde...".
             if (OnBuscarEndereco != null)
             {
-                // A body equal to the literal text "null" counts as not found and is checked
-                // before any deserializing.
-                if (endereco == "null")
+                // A body equal to the literal text "null", a failed request and an unreadable body
+                // count as not found.
+                UltimoEndereco ultimoEndereco = null;
+                try { ultimoEndereco = JsonConvert.DeserializeObject<UltimoEndereco>(endereco); } catch (Exception) { }
+                if (ultimoEndereco == null)
                 {
                     OnBuscarEndereco(this, new BuscaEnderecoEventArgs { Mensagem = "Endereço Não Encontrado.", Encontrado = false });
                     this.BuscaEndereco = "Endereço Não Encontrado.";
@@ -403,7 +405,6 @@ namespace LanbeVik.ViewModel
                 {
                     // The JSON body is mapped onto UltimoEndereco and passed to the subscriber in
                     // the event args.
-                    UltimoEndereco ultimoEndereco = JsonConvert.DeserializeObject<UltimoEndereco>(endereco);
                     OnBuscarEndereco(this, new BuscaEnderecoEventArgs { Mensagem = "Endereço Encontrado.", Encontrado = true, Endereco = ultimoEndereco });
                     this.BuscaEndereco = "Endereço Encontrado.";
                 }

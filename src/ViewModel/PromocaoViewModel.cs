@@ -82,7 +82,7 @@ namespace LanbeVik.ViewModel
         {
             get
             {
-                string.Format("Mínimo de {0} peças.", Restaurante.PromocaoDia.MinimoPeca);
+                _minimoPeca = string.Format("Mínimo de {0} peças.", Restaurante.PromocaoDia.MinimoPeca);
                 return _minimoPeca;
             }
             set { _minimoPeca = value; }
@@ -102,21 +102,21 @@ namespace LanbeVik.ViewModel
                 // For COMBINADO the total is QuantidadePedida times ValorPeca, summed over the
                 // items: quantities 2, 1 and 0 with ValorPeca "3" give 9. For VARIADA it is
                 // ValorUnico times quantidadePromocaoPedidaVefificada, reassigned on each pass, so
-                // an empty item list leaves it at 0. Any other Tipo also gives 0. float.Parse uses
-                // the current culture and throws if the string does not parse.
+                // an empty item list leaves it at 0. Any other Tipo also gives 0. float.Parse reads
+                // the stored dot decimal and throws if the string does not parse.
                 foreach (var item in Restaurante.PromocaoDia.ListaItemPromocao)
                 {
                     qtdePedidaItens += item.QuantidadePedida;
 
                     if (Restaurante.PromocaoDia.Tipo == "COMBINADO")
                     {
-                        valor += item.QuantidadePedida * float.Parse(Restaurante.PromocaoDia.ValorPeca);
+                        valor += item.QuantidadePedida * float.Parse(Restaurante.PromocaoDia.ValorPeca, System.Globalization.CultureInfo.InvariantCulture);
                         _pecasEscolhidas = string.Format("Peças escolhidas: {0}", qtdePedidaItens);
                     }
                     else if (Restaurante.PromocaoDia.Tipo == "VARIADA")
                     {
                         
-                        valor = float.Parse(Restaurante.PromocaoDia.ValorUnico) * Restaurante.PromocaoDia.quantidadePromocaoPedidaVefificada;
+                        valor = float.Parse(Restaurante.PromocaoDia.ValorUnico, System.Globalization.CultureInfo.InvariantCulture) * Restaurante.PromocaoDia.quantidadePromocaoPedidaVefificada;
                         PecasEscolhidas = string.Format("Peças escolhidas: {0}", Restaurante.PromocaoDia.QuantidadeItensPedidos);
                     }
                 }
@@ -362,22 +362,27 @@ namespace LanbeVik.ViewModel
 
         /// <summary>
         /// Checks that quantidadePromocao promotions can hold every free-choice piece already
-        /// picked. Only items with a QualquerSubtipo count, and the per-promotion limit is the
-        /// QuantidadeMaxMin of the last such item. With limit 5 and 12 pieces picked, 2 promotions
-        /// give 10 &lt; 12, so false; 3 give 15, so true. With no free-choice items, 0 &lt; 0 is
+        /// picked. Only items with a QualquerSubtipo count, and the per-promotion limit adds the
+        /// QuantidadeMaxMin of each label, as PodeEscolherPromocao does. With limit 5 and 12 pieces
+        /// picked, 2 promotions give 10 &lt; 12, so false; 3 give 15, so true. With no free-choice items, 0 &lt; 0 is
         /// false and the result is true.
         /// </summary>
         public bool PodeReduzirQuantidadePromocao(int quantidadePromocao)
         {
             var qtdePedidaItens = 0;
             int quantidadeMaxMin = 0;
+            var subtipo = "";
 
             foreach (var item in Restaurante.PromocaoDia.ListaItemPromocao)
             {
                 if (!string.IsNullOrWhiteSpace(item.QualquerSubtipo))
                 {
                     qtdePedidaItens += item.QuantidadePedida;
-                    quantidadeMaxMin = item.QuantidadeMaxMin;
+                    if (subtipo != item.QualquerSubtipo)
+                    {
+                        subtipo = item.QualquerSubtipo;
+                        quantidadeMaxMin += item.QuantidadeMaxMin;
+                    }
                 }
             }
 
@@ -430,11 +435,10 @@ namespace LanbeVik.ViewModel
                 for (int i = 0; i < subtipoQuantidade.Count; i++)
                 {
                     var item = subtipoQuantidade[i];
-                    // Labels already present in the text are skipped, so repeated free-choice
-                    // entries appear once. Because this is a substring test, a label contained in
-                    // an earlier one is skipped too. Sushi 5, sushi 5 and temaki 1 with 2
-                    // promotions give "Inclui 10 sushi, 2 temaki".
-                    if (!incluiPromocao.Contains(item.Subtipo))
+                    // Labels of an earlier entry are skipped, so repeated free-choice entries
+                    // appear once. Sushi 5, sushi 5 and temaki 1 with 2 promotions give "Inclui
+                    // 10 sushi, 2 temaki".
+                    if (!subtipoQuantidade.Take(i).Any(s => s.Subtipo == item.Subtipo))
                         if (i == 0)
                             incluiPromocao += string.Format("{0} {1}", item.Quantidade * Restaurante.PromocaoDia.quantidadePromocaoPedidaVefificada, item.Subtipo);
                         else if (i == 1)
@@ -493,7 +497,7 @@ namespace LanbeVik.ViewModel
                 for (int i = 0; i < subtipoQuantidade.Count; i++)
                 {
                     var item = subtipoQuantidade[i];
-                    if (!incluiPromocao.Contains(item.Subtipo))
+                    if (!subtipoQuantidade.Take(i).Any(s => s.Subtipo == item.Subtipo))
                         if (i == 0)
                             incluiPromocao += string.Format("{0} {1}", item.Quantidade * Restaurante.PromocaoDia.quantidadePromocaoPedidaVefificada, item.Subtipo);
                         else if (i == 1)
