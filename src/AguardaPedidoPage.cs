@@ -14,6 +14,8 @@ namespace LanbeVik
     class AguardaPedidoPage : ContentPage
     {
         private List<PedidoEfetuado> listPedidos = new List<PedidoEfetuado>();
+        // The pending order whose details are on screen; AtualizaPedidoPendente polls only while it stays
+        private object acompanhamento;
         private Label lblDetalhesEstado = new Label()
         {
             Text = "",
@@ -39,7 +41,7 @@ namespace LanbeVik
                 ToolbarItems.Add(todosPedidos);
             }
 
-            if (MasterPage._instance == null)
+            else if (MasterPage._instance == null)
             {
                 ToolbarItems.Add(todosPedidos);
             }
@@ -55,6 +57,13 @@ namespace LanbeVik
             base.OnAppearing();
 
             TodosPedidos();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+
+            acompanhamento = null;
         }
 
         private StackLayout Aguarda()
@@ -118,7 +127,7 @@ namespace LanbeVik
                 HeightRequest = 48,
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Opacity = 80
+                Opacity = 0.8
             };
 
             Button btnEntendi = new Button
@@ -148,8 +157,15 @@ namespace LanbeVik
 
         private async void TodosPedidos()
         {
+            acompanhamento = null;
             Controle controle = new Controle();
-            string stringPedidos = await controle.HttpGetString("http://pedidos.example/jsonwebservice/getpedidoscliente.aspx?cliente=" + Aplicativo.ClienteFb.IdCliente);
+            string stringPedidos = await controle.HttpGetString("https://pedidos.example/jsonwebservice/getpedidoscliente.aspx?cliente=" + Aplicativo.ClienteFb.IdCliente);
+
+            if (string.IsNullOrWhiteSpace(stringPedidos))
+            {
+                await DisplayAlert("Erro ao obter pedidos", "Verifique sua conexão e tente novamente.", "Ok");
+                return;
+            }
 
             //Aqui vai vir lista com os pedidos
             listPedidos = Newtonsoft.Json.JsonConvert.DeserializeObject<List<PedidoEfetuado>>(stringPedidos);
@@ -561,7 +577,8 @@ namespace LanbeVik
             {
                 Estado = pedido.EstadoPedido
             };
-            while (andamentoPedido.Estado == "PENDENTE")
+            object atual = acompanhamento = new object();
+            while (andamentoPedido.Estado == "PENDENTE" && acompanhamento == atual)
             {
                 lblDetalhesEstado.Text = "PENDENTE " + DateTime.Now.ToString("HH:mm:ss");
                 //<summary>
@@ -574,13 +591,17 @@ namespace LanbeVik
                 //</summary>
 
                 Controle controle = new Controle();
-                var reponseString = await controle.HttpGetString(string.Format("http://pedidos.example/jsonwebservice/verificaandamentopedido.aspx?pedido={0}",
+                var reponseString = await controle.HttpGetString(string.Format("https://pedidos.example/jsonwebservice/verificaandamentopedido.aspx?pedido={0}",
                     pedido.IdPedido));
 
-                andamentoPedido = Newtonsoft.Json.JsonConvert.DeserializeObject<AndamentoPedido>(reponseString);
+                if (!string.IsNullOrWhiteSpace(reponseString))
+                    andamentoPedido = Newtonsoft.Json.JsonConvert.DeserializeObject<AndamentoPedido>(reponseString);
 
                 await Task.Delay(1000);
             }
+
+            if (acompanhamento != atual)
+                return;
 
             pedido.EstadoPedido = andamentoPedido.Estado;
             pedido.DescricaoEstadoPedido = andamentoPedido.Mensagem;

@@ -173,7 +173,7 @@ namespace LanbeVik
 			TxtRua.SetBinding(Entry.TextProperty, new Binding("Logradouro", BindingMode.TwoWay));
 			TxtNumero.SetBinding(Entry.TextProperty, new Binding("Numero", BindingMode.TwoWay));
 			TxtCidade.SetBinding(Entry.TextProperty, new Binding("Cidade", BindingMode.TwoWay));
-			TxtObs.SetBinding(Entry.TextProperty, new Binding("Observacao", BindingMode.TwoWay));
+			TxtObs.SetBinding(Editor.TextProperty, new Binding("Observacao", BindingMode.TwoWay));
 
 
 			Grid gridInLine = new Grid
@@ -365,7 +365,7 @@ namespace LanbeVik
 				TxtRua.Text = "";
 				TxtNumero.Text = "";
 				TxtObs.Text = "";
-				ringBusca.IsEnabled = true;
+				ringBusca.IsRunning = true;
 				stackBuscaEndereco.Children.Add(ringBusca);
 				stackBuscaEndereco.Children.Add(lblBuscaEndereco);
 
@@ -375,7 +375,7 @@ namespace LanbeVik
 			// fields stay empty.
 			ConfirmacaoPedidoViewModel.OnBuscarEndereco += (object sender, EventArgs e) =>
 			{
-				ringBusca.IsEnabled = false;
+				ringBusca.IsRunning = false;
 				if (((ViewModel.BuscaEnderecoEventArgs)e).Encontrado)
 				{
 					TxtCidade.Text = ((BuscaEnderecoEventArgs)e).Endereco.Cidade;

@@ -150,7 +150,7 @@ namespace LanbeVik
 			while (!andamentoPedido.PedidoAtendido) {
 				await Task.Delay (1000);
 
-				var stringPedido = await new Controle().HttpGetString (string.Format("http://pedidos.example/jsonwebservice/verificaandamentopedido.aspx?pedido={0}", andamentoPedido.IdPedido));
+				var stringPedido = await new Controle().HttpGetString (string.Format("https://pedidos.example/jsonwebservice/verificaandamentopedido.aspx?pedido={0}", andamentoPedido.IdPedido));
 
 				if (string.IsNullOrWhiteSpace (stringPedido))
 					continue;
@@ -219,7 +219,7 @@ namespace LanbeVik
                 HeightRequest = 48,
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Opacity = 80
+                Opacity = 0.8
             };
 
             st.Children.Add (lblTempoEspera);

@@ -290,7 +290,7 @@ namespace LanbeVik
 					gridContent.Children.RemoveAt(1);
 					gridContent.Children.Add(stackEnviouCadastro, 0, 1);
 
-					var url = string.Format("http://webservice.example/jsonwebservice/cadastraemail.aspx?email={0}&nome={1}&telefone={2}&senha={3}", Uri.EscapeDataString(TxtEmail.Text), TxtNome.Text.Replace(" ", "+"), TxtDDD.Text + TxtNumero.Text, Uri.EscapeDataString(TxtSenha.Text));
+					var url = string.Format("https://webservice.example/jsonwebservice/cadastraemail.aspx?email={0}&nome={1}&telefone={2}&senha={3}", Uri.EscapeDataString(TxtEmail.Text), Uri.EscapeDataString(TxtNome.Text), Uri.EscapeDataString(TxtDDD.Text + TxtNumero.Text), Uri.EscapeDataString(TxtSenha.Text));
 
 
 					var controle = new Controle();
@@ -358,7 +358,7 @@ namespace LanbeVik
 					return;
 				}
 
-				string content = await new Controle().HttpGetString(string.Format("http://webservice.example/jsonwebservice/esquecisenha.aspx?email={0}", TxtEmail.Text));
+				string content = await new Controle().HttpGetString(string.Format("https://webservice.example/jsonwebservice/esquecisenha.aspx?email={0}", Uri.EscapeDataString(TxtEmail.Text)));
 
 				lblLoad.Text = content;
 			};
@@ -637,14 +637,21 @@ namespace LanbeVik
 				Aplicativo.ClienteFb.Telefone = TxtDDD.Text + TxtNumero.Text;
 
 				var controle = new Controle();
-				string content1 = await controle.HttpGetString(string.Format("http://webservice.example/jsonwebservice/completa_cadastro_facebook.php?nome={0}&sobrenome={1}&email={2}&telefone={3}&graph={4}&facebook={5}",
-				Aplicativo.ClienteFb.Nome,
-				Aplicativo.ClienteFb.Sobrenome,
-				Aplicativo.ClienteFb.Email,
-				Aplicativo.ClienteFb.Telefone,
+				string content1 = await controle.HttpGetString(string.Format("https://webservice.example/jsonwebservice/completa_cadastro_facebook.php?nome={0}&sobrenome={1}&email={2}&telefone={3}&graph={4}&facebook={5}",
+				Uri.EscapeDataString(Aplicativo.ClienteFb.Nome ?? ""),
+				Uri.EscapeDataString(Aplicativo.ClienteFb.Sobrenome ?? ""),
+				Uri.EscapeDataString(Aplicativo.ClienteFb.Email),
+				Uri.EscapeDataString(Aplicativo.ClienteFb.Telefone),
 				Aplicativo.ClienteFb.GraphJson.Replace("\"", "'").Replace("&", "$"),
 				Aplicativo.ClienteFb.Id
 			));
+
+				if (string.IsNullOrWhiteSpace(content1))
+				{
+					ring.IsRunning = false;
+					await DisplayAlert("Erro", "Algum problema aconteceu ao se cadastrar.", "Tentar novamente");
+					return;
+				}
 
 				VerificaCadastro verificacao = Newtonsoft.Json.JsonConvert.DeserializeObject<VerificaCadastro>(content1);
 				ring.IsRunning = false;

@@ -267,10 +267,10 @@ namespace LanbeVik
                 
                 promocao = httpResult;
 
-                if(promocao != null)
+                if(!String.IsNullOrWhiteSpace(promocao))
                 {
-                	// The promotion is replaced only when the response is not null; a blank but
-                	// non-null string still goes to the deserializer.
+                	// The promotion is replaced only when the response is not blank; a blank
+                	// response is asked for again like a null one.
                 	Restaurante.PromocaoDia = JsonConvert.DeserializeObject<Promocao>(promocao);                
                 }
             }
@@ -286,7 +286,7 @@ namespace LanbeVik
 
                 jsonRestauranteInfo = resultado;
 
-                if (jsonRestauranteInfo != null)
+                if (!String.IsNullOrWhiteSpace(jsonRestauranteInfo))
                 {
                     // Only the restaurant and the neighbourhood price list are copied from the
                     // deserialized object into the static fields the rest of the app reads.
@@ -294,7 +294,7 @@ namespace LanbeVik
                     Aplicativo.Restaurante = infoApp.restaurante;
                     Aplicativo.ListPrecoBairro = infoApp.listPrecoBairro;
 
-                    // Marks the menu as loaded after a non-null response, whatever the
+                    // Marks the menu as loaded after a non-blank response, whatever the
                     // deserialized content held.
                     Restaurante.InfoGetCardapio.Message = "ok";
                     Restaurante.InfoGetCardapio.Status = 1;

@@ -234,6 +234,10 @@ namespace LanbeVik
 			// total for the stepper's starting value, e.g. minimum 3 at 4.5 gives "R$ 13.5".
 			float valor = (float)SteProdutoQuantidade.Value * produto.valor;
 			LblProdutoValor.Text = string.Format ("R$ {0}", valor);
+			// The unit count follows the same starting value, e.g. minimum 2 of 2 units reads "4 unidades".
+			int multiplicadorInicial = prod.unidades == 0 ? 1 : prod.unidades;
+			if (multiplicadorInicial * SteProdutoQuantidade.Value > 1)
+				produtoUnidades.Text = string.Format ("{0} unidades", multiplicadorInicial * SteProdutoQuantidade.Value);
 
 			return grid;
 		}

@@ -131,9 +131,8 @@ namespace LanbeVik
         }
 
         /// <summary>
-        /// Rebuilds the item list on every keystroke. Each rebuilt row attaches one more
-        /// DisplayAlerta handler to an item it already had, so after several filters a single alert
-        /// from that item is shown several times.
+        /// Rebuilds the item list on every keystroke; each item keeps one DisplayAlerta handler of
+        /// this page.
         /// </summary>
         void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -177,11 +176,9 @@ namespace LanbeVik
             grid.Padding = new Thickness(10, 5);
 
             grid.BindingContext = item;
-            item.DisplayAlerta += async (sender, e) =>
-            {
-                var x = e as AlertaEventArgs;
-                await DisplayAlert(x.Titulo, x.Mensagem, x.Cancelar);
-            };
+            // A rebuilt row hooks the same handler again, so it is removed first.
+            item.DisplayAlerta -= Item_DisplayAlerta;
+            item.DisplayAlerta += Item_DisplayAlerta;
             var stackitem = new StackLayout { Orientation = StackOrientation.Vertical, VerticalOptions = LayoutOptions.Center };
             // The row title reads "subtipo - nome", for example "Salada - Caprese".
             var lblItem = new Label { Text = string.Format("{0} - {1}", item.subtipo, item.nome), TextColor = Color.Black, FontSize = 15, YAlign = TextAlignment.Center };
@@ -237,6 +234,12 @@ namespace LanbeVik
             grid.Children.Add(stackSaladas, 2, 0);
 
             return grid;
+        }
+
+        async void Item_DisplayAlerta(object sender, EventArgs e)
+        {
+            var x = e as AlertaEventArgs;
+            await DisplayAlert(x.Titulo, x.Mensagem, x.Cancelar);
         }
 
 

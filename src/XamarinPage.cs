@@ -366,8 +366,7 @@ namespace LanbeVik
             {
                 // The minimum-order check adds ValorDesconto back onto the total without delivery,
                 // so a discount never pushes an order under the minimum. The re-check after a
-                // server refresh below compares ValorTotalSemEntrega alone, so the two paths can
-                // decide differently for the same cart.
+                // server refresh below does the same.
                 if (Pedido.ValorTotalSemEntrega + Pedido.ValorDesconto >= Aplicativo.Restaurante.PedidoValorMinimo)
                     await Navigation.PushAsync(new ConfirmacaoPedidoPage());
                 else
@@ -396,7 +395,7 @@ namespace LanbeVik
                 }
                 else if (funcionamento.EstaAberto)
                 {
-                    if (Pedido.ValorTotalSemEntrega >= Aplicativo.Restaurante.PedidoValorMinimo)
+                    if (Pedido.ValorTotalSemEntrega + Pedido.ValorDesconto >= Aplicativo.Restaurante.PedidoValorMinimo)
                         await Navigation.PushAsync(new ConfirmacaoPedidoPage());
                     else
                         await DisplayAlert("Valor mínimo do pedido", string.Format("Seu pedido precisa ser de no mínimo R${0}.", Aplicativo.Restaurante.PedidoValorMinimo), "Entendi.");

@@ -45,6 +45,13 @@ namespace LanbeVik.Tests
             Thread.Sleep(1500);
             Passos.NaoVer("# Temaki");
             Passos.Ver("# Temaki", 5);
+
+            // Depois de um download que falhou, a lista do cardápio é baixada de novo
+            Restaurante.InfoGetCardapio.Status = -1;
+            Aplicativo.Restaurante = new Restaurante();
+            var lista = Restaurante.GetListCardapioAsync();
+            Assert.True(lista.Wait(TimeSpan.FromSeconds(5)));
+            Assert.Equal(7, lista.Result.Count);
         }
 
         [Fact]
@@ -70,7 +77,7 @@ namespace LanbeVik.Tests
             Cenario.Iniciar();
             Passos.Aba("Cardápio");
             Passos.Escolher<Produto>(p => p.nome == "Sushi de salmão");
-            Passos.Ver("Sushi - Tradicionais\nSushi de salmão\nArroz e salmão fresco\n2 unidades\nValor unitário: R$3\nMínimo de 2 unidades\n<R$ 6>\n<- 2 +>");
+            Passos.Ver("Sushi - Tradicionais\nSushi de salmão\nArroz e salmão fresco\n4 unidades\nValor unitário: R$3\nMínimo de 2 unidades\n<R$ 6>\n<- 2 +>");
 
             var stepper = Passos.Achar<Stepper>(s => true);
             Telefone.Executar(() => stepper.Value = 3);

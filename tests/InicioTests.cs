@@ -27,6 +27,25 @@ namespace LanbeVik.Tests
         }
 
         [Fact]
+        public void RespostaEmBrancoDoServidorPedeDeNovo()
+        {
+            int falhas = 0;
+            void ServidorFalhou() => Passos.Esperar(() => Cenario.SaidaDoServidor.Split("erro:").Length > falhas + 2);
+
+            // Promoção e restaurante respondem em branco (erro do servidor)
+            Cenario.Iniciar(mudar: d => { d.Remove("Promocoes"); d.Remove("listPrecoBairro"); }, esperarInicio: false);
+            ServidorFalhou();
+            Cenario.Servidor.Parar();
+            falhas = Cenario.SaidaDoServidor.Split("erro:").Length;
+            // Só o restaurante
+            Cenario.ReligarServidor(Cenario.Dados(mudar: d => d.Remove("listPrecoBairro")));
+            ServidorFalhou();
+            Cenario.Servidor.Parar();
+            Cenario.ReligarServidor(Cenario.Dados());
+            Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
+        }
+
+        [Fact]
         public void SemPromocaoAbreNoCardapio()
         {
             Cenario.Iniciar("NENHUMA");

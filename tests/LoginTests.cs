@@ -50,6 +50,10 @@ namespace LanbeVik.Tests
             Passos.Alerta("Telefone inválido");
             Passos.Digitar("DDD", "22");
             Passos.Digitar("Número", "998887766");
+            Cenario.Servidor.Parar();
+            Passos.Tocar("Enviar");
+            Passos.Alerta("Erro");
+            Cenario.ReligarServidor();
             Passos.Tocar("Enviar");
             Passos.Ver("Tudo pronto!");
             MenuComNome("Bruno");
@@ -146,6 +150,15 @@ namespace LanbeVik.Tests
             EntrarComEmail();
             Passos.Esperar(() => Telefone.PaginaAtual is AguardaPedidoPage);
             Assert.True(Aplicativo.PedidoPendente.Pendente);
+
+            // Sem resposta do servidor, a verificação do pedido aberto espera por ela
+            Passos.Voltar();
+            Telefone.Executar(() => NavegacaoPage.NavegacaoAtual.PushAsync(new ContentPage { Title = "Login" }));
+            Cenario.Servidor.Parar();
+            Telefone.Executar(() => new Control.ControleConfiguracaoAutenticacaoApp().MoverParaPagina());
+            Thread.Sleep(500);
+            Cenario.ReligarServidor();
+            Passos.Esperar(() => Telefone.PaginaAtual is CarrinhoPage);
         }
 
         [Fact]

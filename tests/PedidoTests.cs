@@ -125,6 +125,11 @@ namespace LanbeVik.Tests
             Finalizar();
             Passos.Tocar("Usar Último Endereço");
             Passos.Ver("Endereço Não Encontrado.");
+
+            // Sem conexão
+            Cenario.Servidor.Parar();
+            Passos.Tocar("Usar Último Endereço");
+            Passos.Ver("Endereço Não Encontrado.");
         }
 
         [Fact]
@@ -207,6 +212,11 @@ namespace LanbeVik.Tests
         public void MeusPedidos()
         {
             Cenario.EntrarComEmailSalvo();
+            Cenario.Servidor.Parar();
+            Passos.Menu("Pedidos realizados");
+            Passos.Alerta("Erro ao obter pedidos");
+            Passos.Voltar();
+            Cenario.ReligarServidor();
             Passos.Menu("Pedidos realizados");
             Passos.Ver("Você não realizou nenhum pedido até o momento.");
             Passos.Voltar();
@@ -230,9 +240,15 @@ namespace LanbeVik.Tests
             Passos.Tocar("Voltar");
             Passos.Ver("Pedido #2");
 
+            // Voltando à lista, o acompanhamento para
             Passos.Tocar("Acompanhar");
             Passos.Ver("PENDENTE ");
+            Passos.Tocar("Voltar");
+            Passos.Ver("Pedido #2");
             Cenario.Caixa("/caixa/atender?pedido=2&aceitar=true");
+            Thread.Sleep(2500);
+            Passos.NaoVer("Produto do cardápio");
+            Passos.Tocar("Acompanhar");
             Passos.Ver("APROVADO", 5);
         }
 

@@ -93,6 +93,13 @@ namespace LanbeVik.Tests
             Passos.Ver("Temaki - Temaki de frango");
             Passos.NaoVer("Sushi - Hot roll");
             Passos.NaoVer("Missoshiru");
+
+            // Depois de filtrar várias vezes, uma escolha recusada avisa uma vez só
+            Passos.Digitar("Filtrar", "s");
+            Passos.Digitar("Filtrar", "su");
+            Passos.Digitar("Filtrar", "sushi");
+            Quantidade("Sushi de salmão", "5");
+            Assert.Single(Telefone.Alertas, a => a.StartsWith("Quantidade excedida."));
         }
     }
 }
