@@ -380,6 +380,11 @@ namespace LanbeVik
                 await this.DisplayAlert("Verificando estado do restaurante.", string.Format("{0}. Clique em aguardar para atualizar.", Aplicativo.Restaurante.DescricaoFuncionamento), "Aguardar.");
 
                 string result = await new Controle().HttpGetString(string.Format("https://pedidos.example/jsonwebservice/getrestaurantefuncionamento.aspx?restaurante=1&appversion={0}&cliente={1}", Aplicativo.AppVersion, Aplicativo.ClienteFb.IdCliente));
+                if (string.IsNullOrWhiteSpace(result))
+                {
+                    await this.DisplayAlert("Erro", "Verifique sua conexão e tente novamente.", "Entendi.");
+                    return;
+                }
                 RestauranteFuncionamento funcionamento = JsonConvert.DeserializeObject<RestauranteFuncionamento>(result);
                 Aplicativo.Restaurante.EstaAberto = funcionamento.EstaAberto;
 

@@ -61,6 +61,12 @@ namespace LanbeVik.Tests
             Passos.Alerta("Verificando estado do restaurante.");
             Assert.Equal("Desculpe, estamos fechados | Fechado agora, abrimos às 18h", Passos.Alerta("Desculpe, estamos fechados"));
 
+            // Sem conexão ao perguntar
+            Cenario.Servidor.Parar();
+            Finalizar();
+            Passos.Alerta("Verificando estado do restaurante.");
+            Passos.Alerta("Erro");
+            Cenario.ReligarServidor();
             Cenario.Caixa("/caixa/funcionamento?aberto=true");
             Finalizar();
             Passos.Alerta("Verificando estado do restaurante.");
