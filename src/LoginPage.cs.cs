@@ -720,6 +720,9 @@ namespace LanbeVik
 					{
 
 						Aplicativo.ClienteFb.EstaLogado = true;
+						// EstaAberto is only known once the restaurant has downloaded
+						while (Restaurante.InfoGetCardapio.Status != 1)
+							await Task.Delay(200);
 						if(!Aplicativo.Restaurante.EstaAberto && Aplicativo.ClienteFb.EstaLogado)
 						{
 							await DisplayAlert("Desculpe, estamos fechados", string.Format("{0}. Você pode ver nosso cardápio e promoções, mas não poderá fazer pedidos.", Aplicativo.Restaurante.DescricaoFuncionamento), "Ok. Entendi.");
@@ -736,6 +739,8 @@ namespace LanbeVik
 
 					await ControleAutenticacao.LogarUsandoEmail();
 
+					while (Restaurante.InfoGetCardapio.Status != 1)
+						await Task.Delay(200);
 					if (!Aplicativo.Restaurante.EstaAberto && Aplicativo.ClienteFb.EstaLogado)
 					{
 						await DisplayAlert("Desculpe, estamos fechados", string.Format("{0}. Você pode ver nosso cardápio e promoções, mas não poderá fazer pedidos.", Aplicativo.Restaurante.DescricaoFuncionamento), "Ok. Entendi.");

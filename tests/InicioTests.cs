@@ -63,6 +63,17 @@ namespace LanbeVik.Tests
             Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
             Assert.True(Aplicativo.ClienteFb.EstaLogado);
             Assert.Equal("Carla", Aplicativo.ClienteFb.Nome);
+
+            // O login termina antes de o restaurante, aberto, ter baixado: não se diz que está fechado
+            Cenario.Iniciar(mudar: d => d.Remove("Promocoes"), carregar: false);
+            Cenario.SalvarCadastroEmail(Cenario.CadastrarEmail());
+            Cenario.Reiniciar(esperarInicio: false);
+            Passos.Esperar(() => Aplicativo.ClienteFb.EstaLogado);
+            Thread.Sleep(300);
+            Cenario.Servidor.Parar();
+            Cenario.ReligarServidor(Cenario.Dados());
+            Passos.Esperar(() => Telefone.PaginaAtual is PromocaoPage);
+            Assert.DoesNotContain(Telefone.Alertas, a => a.StartsWith("Desculpe, estamos fechados"));
         }
 
         [Fact]

@@ -250,7 +250,7 @@ namespace LanbeVik.Tests
             Passos.Tocar("Acompanhar");
             Passos.Ver("PENDENTE ");
             Passos.Tocar("Voltar");
-            Passos.Ver("Pedido #2");
+            Passos.Ver("PENDENTE\n(Acompanhar)");
             Cenario.Caixa("/caixa/atender?pedido=2&aceitar=true");
             Thread.Sleep(2500);
             Passos.NaoVer("Produto do cardápio");
