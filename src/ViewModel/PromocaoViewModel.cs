@@ -364,8 +364,8 @@ namespace LanbeVik.ViewModel
         /// Checks that quantidadePromocao promotions can hold every free-choice piece already
         /// picked. Only items with a QualquerSubtipo count, and the per-promotion limit adds the
         /// QuantidadeMaxMin of each label, as PodeEscolherPromocao does. With limit 5 and 12 pieces
-        /// picked, 2 promotions give 10 &lt; 12, so false; 3 give 15, so true. With no free-choice items, 0 &lt; 0 is
-        /// false and the result is true.
+        /// picked, 2 promotions give 10 &lt; 12, so false; 3 give 15, so true. With no free-choice
+        /// items, 0 &lt; 0 is false and the result is true.
         /// </summary>
         public bool PodeReduzirQuantidadePromocao(int quantidadePromocao)
         {
