@@ -50,7 +50,7 @@ namespace LanbeVik
 			if (verificacao.TemTelefone == false) // SE NAO TEM O NUMERO DE TELEFONE, PRECISA CADASTRAR
 			{
 				
-				Content = SolicitaTelefoneCompletaCadastroGridGrid();
+				Content = SolicitaTelefoneCompletaCadastroGrid();
 			}
 			else
 			{
@@ -541,7 +541,7 @@ namespace LanbeVik
 			return layout;
 		}
 
-		public Grid SolicitaTelefoneCompletaCadastroGridGrid()
+		public Grid SolicitaTelefoneCompletaCadastroGrid()
 		{
 			Grid layout = new Grid();
 			layout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
@@ -637,7 +637,7 @@ namespace LanbeVik
 				Aplicativo.ClienteFb.Telefone = TxtDDD.Text + TxtNumero.Text;
 
 				var controle = new Controle();
-				string content1 = await controle.HttpGetString(string.Format("https://webservice.example/jsonwebservice/completa_cadastro_facebook.php?nome={0}&sobrenome={1}&email={2}&telefone={3}&graph={4}&facebook={5}",
+				string response = await controle.HttpGetString(string.Format("https://webservice.example/jsonwebservice/completa_cadastro_facebook.php?nome={0}&sobrenome={1}&email={2}&telefone={3}&graph={4}&facebook={5}",
 				Uri.EscapeDataString(Aplicativo.ClienteFb.Nome ?? ""),
 				Uri.EscapeDataString(Aplicativo.ClienteFb.Sobrenome ?? ""),
 				Uri.EscapeDataString(Aplicativo.ClienteFb.Email),
@@ -646,14 +646,14 @@ namespace LanbeVik
 				Aplicativo.ClienteFb.Id
 			));
 
-				if (string.IsNullOrWhiteSpace(content1))
+				if (string.IsNullOrWhiteSpace(response))
 				{
 					ring.IsRunning = false;
 					await DisplayAlert("Erro", "Algum problema aconteceu ao se cadastrar.", "Tentar novamente");
 					return;
 				}
 
-				VerificaCadastro verificacao = Newtonsoft.Json.JsonConvert.DeserializeObject<VerificaCadastro>(content1);
+				VerificaCadastro verificacao = Newtonsoft.Json.JsonConvert.DeserializeObject<VerificaCadastro>(response);
 				ring.IsRunning = false;
 				lblLoad.Text = verificacao.StatusCadastro;
 
