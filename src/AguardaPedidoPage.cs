@@ -543,7 +543,7 @@ namespace LanbeVik
             stackPrincipal.Children.Add(stackGrid);
             stackPrincipal.Children.Add(stackPromocoes);
 
-            var AcompanharPedido = new Button
+            var Voltar = new Button
             {
                 Text = "Voltar",
                 TextColor = Color.Black,
@@ -552,15 +552,15 @@ namespace LanbeVik
             };
             if (Device.OS == TargetPlatform.Android)
             {
-                AcompanharPedido.FontSize = 12;
+                Voltar.FontSize = 12;
             }
 
-            AcompanharPedido.Clicked += (object sender, EventArgs e) =>
+            Voltar.Clicked += (object sender, EventArgs e) =>
             {
                 TodosPedidos();
             };
 
-            stackPrincipal.Children.Add(AcompanharPedido);
+            stackPrincipal.Children.Add(Voltar);
 
             var scroll = new ScrollView
             {

@@ -27,7 +27,7 @@ namespace LanbeVik
 		public HeaderDataTemplate() {
 			Height = 25;
 
-			Label view = new Label {
+			Label lblTitulo = new Label {
 				TextColor = Color.Black,
 				HorizontalOptions = LayoutOptions.Center,
 				VerticalOptions = LayoutOptions.Center,
@@ -35,17 +35,17 @@ namespace LanbeVik
 				XAlign = TextAlignment.Center
 			};
 
-			view.SetBinding (Label.TextProperty, "Key");
+			lblTitulo.SetBinding (Label.TextProperty, "Key");
 
-			TwinTechs.Controls.FastImage label = new TwinTechs.Controls.FastImage() {
+			TwinTechs.Controls.FastImage imgIcone = new TwinTechs.Controls.FastImage() {
 				WidthRequest = 32,
 				HeightRequest = 32
 			};
 
 			if (Device.OS == TargetPlatform.iOS)
-				label.Source = ImageSource.FromFile ("japa.png");
+				imgIcone.Source = ImageSource.FromFile ("japa.png");
 			else
-				label.ImageUrl = "http://pedidos.example/produtos_imagem/japa.png";
+				imgIcone.ImageUrl = "http://pedidos.example/produtos_imagem/japa.png";
 
 
 			StackLayout st = new StackLayout {
@@ -55,8 +55,8 @@ namespace LanbeVik
 				Orientation = StackOrientation.Horizontal
 			};
 
-			st.Children.Add (label);
-			st.Children.Add (view);
+			st.Children.Add (imgIcone);
+			st.Children.Add (lblTitulo);
 
 			View = st;
 
