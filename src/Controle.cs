@@ -26,7 +26,6 @@ namespace LanbeVik
 		/// <param name="url">URL.</param>
 		public async Task<string> HttpGetString(string url)
 		{
-			using var handler = new System.Net.Http.HttpClientHandler ();
 			using var client = new HttpClient (new ModernHttpClient.NativeMessageHandler ());
 			try
 			{
@@ -34,9 +33,7 @@ namespace LanbeVik
 				// Any exception, including a network failure, is swallowed and turned into a null
 				// result, so callers must treat null as "no answer".
 				using var response = await client.GetAsync(url);
-				var value = await response.Content.ReadAsStringAsync();
-
-				return value;
+				return await response.Content.ReadAsStringAsync();
 			}
 			catch (Exception ex)
 			{

@@ -262,10 +262,8 @@ namespace LanbeVik
             // limit, so this keeps hitting the service while it is unreachable.
             while (String.IsNullOrWhiteSpace(promocao) && Restaurante.PromocaoDia.ListaItemPromocao == null)
             {                            
-                var httpResult = await new Controle().HttpGetString("http://api.restaurante.example/getpromocaodia.aspx?id_restaurante=1&cliente=" + 
+                promocao = await new Controle().HttpGetString("http://api.restaurante.example/getpromocaodia.aspx?id_restaurante=1&cliente=" + 
                     Aplicativo.ClienteFb.IdCliente + "&dispositivo=" + Aplicativo.MobileOS);
-                
-                promocao = httpResult;
 
                 if(!String.IsNullOrWhiteSpace(promocao))
                 {
@@ -281,10 +279,8 @@ namespace LanbeVik
             // the home page cannot open before both downloads have finished.
             while(String.IsNullOrWhiteSpace(jsonRestauranteInfo) && Aplicativo.Restaurante.ListaProdutos == null)
             {
-                var resultado = await new Controle().HttpGetString("http://api.restaurante.example/jsonwebservice/getrestauranteinfo.aspx?id_restaurante=1&mobileos=" + Aplicativo.MobileOS +
+                jsonRestauranteInfo = await new Controle().HttpGetString("http://api.restaurante.example/jsonwebservice/getrestauranteinfo.aspx?id_restaurante=1&mobileos=" + Aplicativo.MobileOS +
                     "&appversion=" + Aplicativo.AppVersion + "&cliente=" + Aplicativo.ClienteFb.IdCliente);
-
-                jsonRestauranteInfo = resultado;
 
                 if (!String.IsNullOrWhiteSpace(jsonRestauranteInfo))
                 {
@@ -320,8 +316,6 @@ namespace LanbeVik
                 TextColor = Color.White,
                 XAlign = TextAlignment.Center
             };
-
-            int tamanho = Device.OnPlatform(64, 64, 80);
 
             var profilePicture = new Image()
             {

@@ -267,7 +267,7 @@ namespace LanbeVik.ViewModel
                 strTaxaEntrega = $"Valor total: R${Pedido.ValorTotal}";
                 //Retirar no local
                 if (!Pedido.ReceberEmCasa)
-                    strTaxaEntrega = $"Taxa de entrega: R${valorTaxaEntrega} ({"Retirar no local"})";
+                    strTaxaEntrega = $"Taxa de entrega: R${valorTaxaEntrega} (Retirar no local)";
                 else if (valorTaxaEntrega != 0)
                     strTaxaEntrega = $"Taxa de entrega: R${valorTaxaEntrega} ({Aplicativo.ClienteFb.Bairro})";
                 else
@@ -385,9 +385,8 @@ namespace LanbeVik.ViewModel
             this.BuscaEndereco = "Aguarde...";
 
             Controle c = new Controle();
-            // The customer id is converted to a string and URI-escaped before it goes into the
-            // query.
-            var endereco = await c.HttpGetString($"https://pedidos.example/jsonwebservice/getenderecoultimopedido.aspx?cliente={Uri.EscapeDataString(Convert.ToString(Aplicativo.ClienteFb.IdCliente))}");
+            // The customer id is URI-escaped before it goes into the query.
+            var endereco = await c.HttpGetString($"https://pedidos.example/jsonwebservice/getenderecoultimopedido.aspx?cliente={Uri.EscapeDataString(Aplicativo.ClienteFb.IdCliente)}");
             // The outcome is reported only when OnBuscarEndereco has a subscriber. With none,
             // BuscaEndereco stays "Aguarde...".
             if (OnBuscarEndereco != null)
