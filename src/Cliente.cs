@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
+using LanbeVik.Control.Dados;
 
 using Xamarin.Forms;
 
@@ -89,7 +90,7 @@ namespace LanbeVik
             try
             {
                 // Status 0 means loading, 1 means success and -1 means failure.
-                infoSetCliente.Status = 0;
+                infoSetCliente.Status = EnumStatusLogin.Carregando;
                 infoSetCliente.Message = "Carregando...";
                 // The token is stored before the request, so it stays on ClienteFb even when the
                 // request fails.
